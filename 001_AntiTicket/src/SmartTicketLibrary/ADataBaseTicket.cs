@@ -516,11 +516,11 @@ FROM            dbo.TiposTituloDiasSemana INNER JOIN dbo.TiposTitulo ON dbo.Tipo
                             case "LeftPassage":
                                 switch (obATerminal._T1000Properties.LeftPassMode)
                                 {
-                                    case PassMode.Free:
+                                    case PassMode.AlwaysOpen:
                                         obAProcessarTicket.strMensagem = "Passagem livre";
                                         return;
 
-                                    case PassMode.Closed:
+                                    case PassMode.AlwaysClosed:
                                         obAProcessarTicket.strMensagem = "Passagem fechada";
                                         return;
                                 }
@@ -529,11 +529,11 @@ FROM            dbo.TiposTituloDiasSemana INNER JOIN dbo.TiposTitulo ON dbo.Tipo
                             case "RightPassage":
                                 switch (obATerminal._T1000Properties.RightPassMode)
                                 {
-                                    case PassMode.Closed:
+                                    case PassMode.AlwaysClosed:
                                         obAProcessarTicket.strMensagem = "Passagem fechada";
                                         return;
 
-                                    case PassMode.Free:
+                                    case PassMode.AlwaysOpen:
                                         obAProcessarTicket.strMensagem = "Passagem livre";
                                         return;
                                 }
@@ -947,8 +947,8 @@ AND (dbo.HorariosLinhas.HoraInicio <= '" + DateTime.Now.ToLongTimeString() + "')
                             {
                                 ATerminal obATerminal = (ATerminal)arTerminais[i];
 
-                                PassMode LeftPassMode = obATerminal._bEntrada ? (bEntradas ? PassMode.Free : PassMode.Passage) : PassMode.Closed;
-                                PassMode RightPassMode = obATerminal._bSaida ? (bSaidas ? PassMode.Free : PassMode.Passage) : PassMode.Closed;
+                                PassMode LeftPassMode = obATerminal._bEntrada ? (bEntradas ? PassMode.AlwaysOpen : PassMode.Controlled) : PassMode.AlwaysClosed;
+                                PassMode RightPassMode = obATerminal._bSaida ? (bSaidas ? PassMode.AlwaysOpen : PassMode.Controlled) : PassMode.AlwaysClosed;
 
                                 if (obATerminal._nIDZonaAcesso == Convert.ToInt32(drZonaAcesso["IDZonaAcesso"]) && obATerminal._T1000Properties != null)
                                 {
@@ -970,8 +970,8 @@ AND (dbo.HorariosLinhas.HoraInicio <= '" + DateTime.Now.ToLongTimeString() + "')
                         {
                             ATerminal obATerminal = (ATerminal)arTerminais[i];
 
-                            PassMode LeftPassMode = obATerminal._bEntrada ? PassMode.Passage : PassMode.Closed;
-                            PassMode RightPassMode = obATerminal._bSaida ? PassMode.Passage : PassMode.Closed;
+                            PassMode LeftPassMode = obATerminal._bEntrada ? PassMode.Controlled : PassMode.AlwaysClosed;
+                            PassMode RightPassMode = obATerminal._bSaida ? PassMode.Controlled : PassMode.AlwaysClosed;
 
                             if (obATerminal._T1000Properties != null)
                             {
@@ -2411,14 +2411,14 @@ AND (dbo.Titulos.Code =  replace(replace(replace(convert(varchar, Data+Hora,120)
                             case 12: //LeftPass
                                 switch (obATerminal._T1000Properties.LeftPassMode)
                                 {
-                                    case PassMode.Free:
+                                    case PassMode.AlwaysOpen:
 
                                         obTicket.strMensagem = "Passagem".PadRight(16, ' ') + "Esquerda Livre".PadRight(16, ' ');
                                         RegistarPassagemLivre(obATerminal, "LP");
 
                                         break;
 
-                                    case PassMode.Passage:
+                                    case PassMode.Controlled:
                                         obTicket.strMensagem = "Passagem".PadRight(16, ' ') + "Esquerda".PadRight(16, ' ');
                                         switch (obATerminal._LastTipo)
                                         {
@@ -2474,14 +2474,14 @@ AND (dbo.Titulos.Code =  replace(replace(replace(convert(varchar, Data+Hora,120)
                             case 13: //RightPass
                                 switch (obATerminal._T1000Properties.RightPassMode)
                                 {
-                                    case PassMode.Free:
+                                    case PassMode.AlwaysOpen:
 
                                         obTicket.strMensagem = "Passagem".PadRight(16, ' ') + "Direita Livre".PadRight(16, ' ');
                                         RegistarPassagemLivre(obATerminal, "RP");
 
                                         break;
 
-                                    case PassMode.Passage:
+                                    case PassMode.Controlled:
                                         obTicket.strMensagem = "Passagem".PadRight(16, ' ') + "Direita".PadRight(16, ' ');
                                         switch (obATerminal._LastTipo)
                                         {

@@ -30,10 +30,10 @@ namespace SmartValidatorServer {
                         case TiposTerminais.T1000:
                             if (_term._T1000Properties != null) {
                                 switch(_term._T1000Properties.LeftPassMode){
-                                    case PassMode.Normal:
+                                    case PassMode.AlwaysClosed:
                                        toolStrip1.BackColor = Color.Red;
                                        break;
-                                    case PassMode.Free:
+                                    case PassMode.AlwaysOpen:
                                        toolStrip1.BackColor = Color.LightBlue;
                                        break;
                                   }
@@ -108,7 +108,7 @@ namespace SmartValidatorServer {
         }
 
         private void tsPrevista_Click(object sender, EventArgs e) {
-            if (!_term._bEstado && _term._enModelo != TiposTerminais.AppleCarPlay) {
+            if (!_term._bEstado && _term._enModelo != TiposTerminais.SIOII) {
                 MessageBox.Show("Terminal Offline");
                 return;
             }
@@ -125,11 +125,11 @@ namespace SmartValidatorServer {
                 //Define o tipo de leitura pelo terminal
                 int nType = 0;
                 switch (_term._enModelo) {
-                    case TiposTerminais.Door:
-                    case TiposTerminais.Screen: nType = 2; break; //Screen ou porta
+                    case TiposTerminais.NuxIO:
+                    case TiposTerminais.NuxVirtual: nType = 2; break; //Screen ou porta
                     case TiposTerminais.T1000: nType = 8; //T1000
                         break;
-                    case TiposTerminais.AppleCarPlay:
+                    case TiposTerminais.SIOII:
                         Task.Run(() => DoTaskByTerminal(new ANuxEvent(strData, _term._strNumeroSerie, _term._nLeitorAberturaPorta, true)));
                         return;
                 }
@@ -139,7 +139,7 @@ namespace SmartValidatorServer {
             }
         }
 
-        private void DoTaskByTerminal(ANuxEvent evt) {
+        public void DoTaskByTerminal(ANuxEvent evt) {
             try {
                 AProcessarTicket obResultado = ADataBaseTicket.DoProcessTicket(_term, evt);
 
@@ -168,8 +168,8 @@ namespace SmartValidatorServer {
         private void tsConfiguracao_Click(object sender, EventArgs e) {
 
             switch (_term._enModelo) {
-                case TiposTerminais.Screen:
-                case TiposTerminais.Door:
+                case TiposTerminais.NuxVirtual:
+                case TiposTerminais.NuxIO:
                     if (_term._bEstado && AValidatorObjects._NuxIO != null) {
                         SmartTicketLibrary.frmSmartIO frmSmartIO = new frmSmartIO();
                         frmSmartIO._strEndereco = _term._strEndereco;
@@ -202,7 +202,7 @@ namespace SmartValidatorServer {
         }
 
         private void tsReal_Click(object sender, EventArgs e) {
-            if (!_term._bEstado && _term._enModelo != TiposTerminais.AppleCarPlay) {
+            if (!_term._bEstado && _term._enModelo != TiposTerminais.SIOII) {
                 MessageBox.Show("Terminal Offline");
                 return;
             }
@@ -235,11 +235,11 @@ namespace SmartValidatorServer {
                         //Define o tipo de leitura na base de dados
                         int nType = 0;
                         switch (_term._enModelo) {
-                            case TiposTerminais.Door:
-                            case TiposTerminais.Screen: nType = 2; break;
+                            case TiposTerminais.NuxIO:
+                            case TiposTerminais.NuxVirtual: nType = 2; break;
                             case TiposTerminais.T1000: nType = 8;  //validação por T1000
                                 break;
-                            case TiposTerminais.AppleCarPlay:
+                            case TiposTerminais.SIOII:
                                 Task.Run(() =>
                                     DoTaskByTerminal(new ANuxEvent(
                                         strData, _term._strNumeroSerie, _term._nLeitorAberturaPorta, false, nIDUtilizador, nTempoAtivacao, nNumeroEntradas)));
@@ -256,7 +256,7 @@ namespace SmartValidatorServer {
         }
 
         private void tsAbrir_Click(object sender, EventArgs e) {
-            if (!_term._bEstado && _term._enModelo != TiposTerminais.AppleCarPlay) {
+            if (!_term._bEstado && _term._enModelo != TiposTerminais.SIOII) {
                 MessageBox.Show("Terminal Offline");
                 return;
             }
@@ -275,12 +275,12 @@ namespace SmartValidatorServer {
         }
 
         private void tsFechar_Click(object sender, EventArgs e) {
-            if (!_term._bEstado && _term._enModelo != TiposTerminais.AppleCarPlay) {
+            if (!_term._bEstado && _term._enModelo != TiposTerminais.SIOII) {
                 MessageBox.Show("Terminal Offline");
                 return;
             }
             ATermSIOII atSiio = new ATermSIOII(_term._strNome, _term._strEndereco, "TCP60000", _term._strNumeroSerie);
-            atSiio.SetRelay(_term._nLeitorAberturaPorta,ATermSIOII.ControlMode.Locked);
+            atSiio.SetRelay(_term._nLeitorAberturaPorta,ATermSIOII.ControlMode.Closed);
         }
     }
 }

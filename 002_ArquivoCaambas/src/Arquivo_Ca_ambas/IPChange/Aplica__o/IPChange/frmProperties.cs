@@ -44,13 +44,13 @@ namespace IPChange
             edtAlarmTimeout.Value = T1000Properties.AlarmTimeout;
             edtBlockTime.Value = T1000Properties.BlockTime;
 
-            btnOpenLeft.Enabled = (T1000Properties.LeftPassMode == PassMode.PassageModeControlled);
-            edtLeftNumberPasses.Enabled = (T1000Properties.LeftPassMode == PassMode.PassageModeControlled);
-            edtLeftPassageLCDText.Enabled = (T1000Properties.LeftPassMode == PassMode.PassageModeControlled);
+            btnOpenLeft.Enabled = (T1000Properties.LeftPassMode == PassMode.Controlled);
+            edtLeftNumberPasses.Enabled = (T1000Properties.LeftPassMode == PassMode.Controlled);
+            edtLeftPassageLCDText.Enabled = (T1000Properties.LeftPassMode == PassMode.Controlled);
 
-            btnOpenRight.Enabled = (T1000Properties.RightPassMode == PassMode.PassageModeControlled);
-            edtRightNumberPasses.Enabled = (T1000Properties.RightPassMode == PassMode.PassageModeControlled);
-            edtRightPassageLCDText.Enabled = (T1000Properties.RightPassMode == PassMode.PassageModeControlled);
+            btnOpenRight.Enabled = (T1000Properties.RightPassMode == PassMode.Controlled);
+            edtRightNumberPasses.Enabled = (T1000Properties.RightPassMode == PassMode.Controlled);
+            edtRightPassageLCDText.Enabled = (T1000Properties.RightPassMode == PassMode.Controlled);
         }
 
         private void btnOpenLeft_Click(object sender, EventArgs e)
@@ -106,7 +106,7 @@ namespace IPChange
             TurnstileController.GetProperties(strDestinationAddress);
         }
 
-        public void ProcessEvent(ValueEnteredEventArgs e)
+        public void ProcessEvent(NuxIOAPI.NuxIO.ValueEnteredEventArgs e)
         {
             if (e.IPAddress != strDestinationAddress)
                 return;
