@@ -26,7 +26,7 @@ namespace SmartTicketLibrary.pt.blueticket.www
 
         private static string Ficheiro
         {
-            get { return Environment.GetEnvironmentVariable("BLUETICKET_DATA") ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "bilhetes.txt"); }
+            get { return Environment.GetEnvironmentVariable("BLUETICKET_DATA") ?? Path.Combine(Path.GetDirectoryName(typeof(ServiceCA).Assembly.Location), "bilhetes.txt"); }
         }
 
         public bool caAlive()

@@ -69,7 +69,7 @@ namespace NuxIOAPI
 
         #region protected stuff
 
-        protected ArrayList _messages = new ArrayList();
+        protected ArrayList _messages = ArrayList.Synchronized(new ArrayList());
 
         private class SocketPacket
         {
@@ -635,13 +635,16 @@ namespace NuxIOAPI
                 do
                 {
                                     
-                    Application.DoEvents();
+                    if (Application.MessageLoop)
+                        Application.DoEvents();
+                    else
+                        Thread.Sleep(10);
 
                     lastTickCount1 = Environment.TickCount;
                 }
                 while (lastTickCount1 - lastTickCount < 100 );
 
-                foreach (Object message in _messages)
+                foreach (Object message in _messages.ToArray())
                 {
                     if ((((NuxMessage)message).ipFrom.Equals(ip)))
                     {
@@ -683,7 +686,7 @@ namespace NuxIOAPI
         {
             ArrayList removeList = new ArrayList();
 
-            foreach (Object message in _messages)
+            foreach (Object message in _messages.ToArray())
             {
                 if ((((NuxMessage)message).ipFrom.Equals(ip)))
                 {

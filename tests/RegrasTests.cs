@@ -1,0 +1,139 @@
+using System;
+using System.Data;
+using System.Linq;
+using System.Threading;
+using SmartTicketLibrary;
+using SmartValidatorServer;
+using TurnStileAPI;
+using Xunit;
+using static Ambiente;
+
+/// <summary>The rules, branches and error paths that the jobs rest on.</summary>
+[Collection("Programa")]
+public class RegrasTests
+{
+    readonly Ambiente _ambiente;
+
+    public RegrasTests(Ambiente ambiente)
+    {
+        _ambiente = ambiente;
+    }
+
+    [Fact]
+    public void Bilhete_recusado_quando_nao_existe_eliminado_fora_das_datas_ou_sem_entradas()
+    {
+        uctrlTerminal ecra = _ambiente.Terminal("B NuxVirtual");
+        Assert.Equal("Bilhete Inválido : Não existe", Validar(ecra, "999999999999999999999999").strMensagem);
+        Assert.Equal("Bilhete Inválido : Eliminado", Validar(ecra, NovoBilhete(nEliminado: 1)).strMensagem);
+        Assert.Equal("Bilhete Inválido : Datas da tarifa", Validar(ecra, NovoBilhete(1, "ValidadeIni, ValidadeFim", "'2020-01-01', '2021-12-31'")).strMensagem);
+        string strCodigo = NovoBilhete();
+        Assert.True(Validar(ecra, strCodigo).bValido);
+        AProcessarTicket segunda = Validar(ecra, strCodigo);
+        Assert.False(segunda.bValido);
+        Assert.Equal("Bilhete Inválido : 1 Entradas", segunda.strMensagem);
+        Assert.Equal(1, Contar("SELECT COUNT(*) FROM TerminaisEventos WHERE Evento = 'Bilhete Inválido : 1 Entradas' AND Cartao = '" + strCodigo + "'"));
+    }
+
+    [Fact]
+    public void Bilhete_sai_depois_de_entrar_no_terminal_de_entrada_e_saida()
+    {
+        uctrlTerminal porta = _ambiente.Terminal("A NuxIO");
+        string strCodigo = NovoBilhete();
+        Assert.Equal("Bilhete Válido : Entrada", Validar(porta, strCodigo).strMensagem);
+        AProcessarTicket saida = Validar(porta, strCodigo);
+        Assert.Equal("Bilhete Válido : Saída", saida.strMensagem);
+        Assert.True(saida.bSentidoSaida && saida.bValido);
+        Assert.Equal(1, Contar("SELECT COUNT(*) FROM TerminaisEntradasTitulos WHERE HoraSaida IS NOT NULL AND IDTitulo = " + saida.rowTicket["IDTitulo"]));
+    }
+
+    [Fact]
+    public void Antipassback_recusa_segunda_entrada_e_deixa_sair()
+    {
+        string strCartao = NovoCartao();
+        Assert.Equal("Cartão Válido   Entrada", Validar(_ambiente.Terminal("B NuxVirtual"), strCartao).strMensagem);
+        AProcessarTicket segunda = Validar(_ambiente.Terminal("B NuxVirtual"), strCartao);
+        Assert.Equal("Cartão Inválido   Ent. registada", segunda.strMensagem);
+        Assert.False(segunda.bValido);
+        AProcessarTicket saida = Validar(_ambiente.Terminal("A NuxIO"), strCartao);
+        Assert.Equal("Cartão Válido   Saída", saida.strMensagem);
+        Assert.Equal(1, Contar("SELECT COUNT(*) FROM TerminaisMarcacoesAcesso WHERE Tipo = 'SA' AND Cartao = '" + strCartao + "'"));
+
+        string strCliente = NovoCartao("Clientes");
+        Assert.Equal("Cartão Válido : Entrada", Validar(_ambiente.Terminal("B NuxVirtual"), strCliente).strMensagem);
+        Assert.Equal("Cartão Inválido : Entrada já registada", Validar(_ambiente.Terminal("B NuxVirtual"), strCliente).strMensagem);
+    }
+
+    [Fact]
+    public void Cartao_recusado_quando_nao_existe_ou_o_perfil_e_de_outra_zona()
+    {
+        uctrlTerminal ecra = _ambiente.Terminal("B NuxVirtual");
+        Assert.Equal("Cartão Inválido : Não existe", Validar(ecra, "555555").strMensagem);
+        Assert.Equal("Cartão Inválido : Zona 2", Validar(ecra, NovoCartao("Funcionarios", 2)).strMensagem);
+    }
+
+    [Fact]
+    public void BlueTicket_desconhecido_e_recusado_e_importado_nao_entra_duas_vezes()
+    {
+        uctrlTerminal ecra = _ambiente.Terminal("B NuxVirtual");
+        Assert.Equal("Bilhete Inválido : Bilhete não encontrado", Validar(ecra, "4999999999999").strMensagem);
+        Exec("INSERT INTO TiposTitulo (NumeroEntradas, CodigoExportacao) VALUES (1, 'B'); INSERT INTO Tarifas (Descricao, ValidadeIni, ValidadeFim, HoraInicio, HoraFim, HoraInicioAbertura, Activa, ValidarEntradas, ValidarSaidas, Tipo, CodigoExportacao, IDEntidade) VALUES ('BlueTicket', '2020-01-01', '2099-12-31', '00:00:00', '23:59:59', '00:00:00', 1, 1, 1, 'S', '900', 1); INSERT INTO TarifasLinhas (IDTarifa, IDTipoTitulo) SELECT MAX(IDTarifa), MAX(IDTipoTitulo) FROM Tarifas, TiposTitulo");
+        Assert.True(Validar(ecra, "4000000000024").bValido);
+        Assert.Equal("Bilhete Inválido : 1 Entradas", Validar(ecra, "4000000000024").strMensagem);
+    }
+
+    [Fact]
+    public void Passagem_livre_no_torniquete_aberto_e_contada()
+    {
+        uctrlTerminal torniquete = _ambiente.Terminal("C T1000");
+        int nLivres = ADataBaseTicket._nEntradasLivres;
+        torniquete._term._T1000Properties.LeftPassMode = PassMode.AlwaysOpen;
+        AProcessarTicket resultado = Validar(torniquete, "", 12);
+        torniquete._term._T1000Properties.LeftPassMode = PassMode.Controlled;
+        Assert.StartsWith("Passagem        Esquerda Livre", resultado.strMensagem);
+        Assert.Equal(nLivres + 1, ADataBaseTicket._nEntradasLivres);
+        Assert.True(Contar("SELECT COUNT(*) FROM TerminaisEventos WHERE Cartao = 'LPEN' AND IDTerminal = 3") > 0);
+    }
+
+    [Fact]
+    public void Rele_nao_confirmado_nao_regista()
+    {
+        string strCodigo = NovoBilhete();
+        AProcessarTicket resultado = Validar(_ambiente.Terminal("E Sem resposta"), strCodigo);
+        Assert.Equal("Bilhete Válido : Relé", resultado.strMensagem);
+        Assert.False(resultado.bValido);
+        Assert.Equal(0, Contar("SELECT COUNT(*) FROM TerminaisEntradasTitulos WHERE IDTitulo = " + resultado.rowTicket["IDTitulo"]));
+    }
+
+    [Fact]
+    public void Erro_da_base_de_dados_vai_para_o_log()
+    {
+        string strLigacao = AValidatorObjects.strConnectionString;
+        AValidatorObjects.strConnectionString = strLigacao.Replace(",14330", ",1");
+        try
+        {
+            Assert.Equal(0, ADataBaseTicket.ObterTotais(DateTime.Today, DateTime.Now).Rows.Count);
+        }
+        finally
+        {
+            AValidatorObjects.strConnectionString = strLigacao;
+        }
+        Esperar(() => (bool)_ambiente.Main.Invoke(new Func<bool>(() => AValidatorObjects.lboxEventos.Items.Cast<object>().Any(i => i.ToString().StartsWith("ObterTotais:")))));
+    }
+
+    [Fact]
+    public void Codigo_repetido_e_ignorado_durante_IgnorarCodigoRepetido()
+    {
+        uctrlTerminal porta = _ambiente.Terminal("A NuxIO");
+        string strCodigo = NovoBilhete();
+        int nEventos = porta._term._eventos.Count;
+        Dispositivos("code 127.0.0.2 " + strCodigo);
+        Dispositivos("code 127.0.0.2 " + strCodigo);
+        Esperar(() => porta._term._eventos.Count > nEventos);
+        Thread.Sleep(1000);
+        Assert.Equal(nEventos + 1, porta._term._eventos.Count);
+        Thread.Sleep(1500);
+        Dispositivos("code 127.0.0.2 " + strCodigo);
+        Esperar(() => porta._term._eventos.Count > nEventos + 1);
+        Assert.Equal("Bilhete Válido : Saída", porta._term._eventos.Last()._strMensagem);
+    }
+}
