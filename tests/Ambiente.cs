@@ -15,7 +15,7 @@ using Xunit;
 /// The program as run.sh starts it: the SQL Server and devices stand-ins are up (devices control port 5099);
 /// the terminals are put in the database, then frmMain starts on its own UI thread and loads them.
 /// </summary>
-public class Ambiente
+public class Ambiente : IDisposable
 {
     public frmMain Main;
     static int _nCodigo = 100;
@@ -42,6 +42,11 @@ INSERT INTO Utilizadores (Nome, Password) VALUES ('admin', 'segredo');");
         ui.IsBackground = true;
         ui.Start();
         Esperar(() => Main != null && Main.IsHandleCreated && Terminais().Any(t => t._term._strNome == "C T1000" && t._term._T1000Properties != null), 20);
+    }
+
+    public void Dispose()
+    {
+        Main.Invoke(new MethodInvoker(Main.Close));
     }
 
     public List<uctrlTerminal> Terminais()

@@ -20,6 +20,7 @@ namespace SmartValidatorServer
         public int _nPortaT1000 = 5001;
         public int _nIntervaloEstado = 10;
         private System.Threading.Timer _temporizador;
+        private readonly object _objEstado = new object();
 
         public frmMain()
         {
@@ -80,7 +81,7 @@ namespace SmartValidatorServer
             ATermSIOII.OnStartListener(lSIOII);
 
             AtualizarEstatistica();
-            _temporizador = new System.Threading.Timer(temporizador_Tick, null, 0, _nIntervaloEstado * 1000);
+            _temporizador = new System.Threading.Timer(temporizador_Tick, _objEstado, 0, _nIntervaloEstado * 1000);
         }
 
         /// <summary>
@@ -147,6 +148,8 @@ namespace SmartValidatorServer
 
         private void temporizador_Tick(object state)
         {
+            if (!Monitor.TryEnter(state))
+                return;
             try
             {
                 AValidatorObjects.LoadTables();
@@ -180,6 +183,10 @@ namespace SmartValidatorServer
             catch (Exception ex)
             {
                 AValidatorObjects.WriteErrorLog("Estado: " + ex.Message);
+            }
+            finally
+            {
+                Monitor.Exit(state);
             }
         }
 
@@ -228,6 +235,9 @@ namespace SmartValidatorServer
 
         private void frmMain_FormClosing(object sender, FormClosingEventArgs e)
         {
+            // Um estado a meio ainda pode precisar desta janela: espera por ele e não deixa começar outro
+            while (!Monitor.TryEnter(_objEstado, 10))
+                Application.DoEvents();
             if (_temporizador != null)
                 _temporizador.Dispose();
             ATermSIOII.ReceivedValueEnteredEvent -= SIOII_ReceivedValueEnteredEvent;
