@@ -42,11 +42,12 @@ public class TrabalhosTests
     {
         uctrlTerminal porta = _ambiente.Terminal("A NuxIO");
         string strCodigo = NovoBilhete();
-        int nEventos = porta._term._eventos.Count, nEntradas = ADataBaseTicket._nBilhetesValidosEntrada;
+        int nEventos = porta._term._eventos.Count, nEntradas = ADataBaseTicket._nBilhetesValidosEntrada, nPainel = porta._term._nEntradas;
         Dispositivos("code 127.0.0.2 " + strCodigo);
         ATerminalEvent evento = UltimoEvento(porta, nEventos);
         Assert.Equal("Bilhete Válido : Entrada", evento._strMensagem);
         Assert.True(evento._bValido);
+        Assert.Equal("E:" + (nPainel + 1), Campo<ToolStripStatusLabel>(porta, "tsEntradas").Text);
         Assert.Equal(1, Contar("SELECT COUNT(*) FROM TerminaisEntradasTitulos t JOIN Titulos ON Titulos.IDTitulo = t.IDTitulo WHERE IDTerminal = 1 AND Code LIKE '%" + strCodigo + "'"));
         Assert.Equal(nEntradas + 1, ADataBaseTicket._nBilhetesValidosEntrada);
     }

@@ -60,12 +60,12 @@ namespace SmartValidatorServer {
 
                 if (!obResultado.bSentidoSaida) {
                     statusStrip1.Invoke(new MethodInvoker(delegate {
-                        tsEntradas.Text = "E:" + (_term._nEntradas++).ToString();
+                        tsEntradas.Text = "E:" + (++_term._nEntradas).ToString();
                     }));
                 }
                 else {
                     statusStrip1.Invoke(new MethodInvoker(delegate {
-                        tsSaidas.Text = "S:" + (_term._nSaidas++).ToString();
+                        tsSaidas.Text = "S:" + (++_term._nSaidas).ToString();
                     }));
                 }
             }
