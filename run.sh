@@ -71,7 +71,8 @@ XVFB=(); [ -z "${DISPLAY:-}" ] && XVFB=(xvfb-run -a)
 if [ "$MODE" = test ]; then
   "${DEVICES[@]}" --control 5099 < /dev/null > "$RUN/devices.log" 2>&1 &
   PIDS+=($!)
-  timeout 900 "${XVFB[@]}" mono "$HOME/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe" \
+  PACKAGES=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
+  timeout 900 "${XVFB[@]}" mono "$PACKAGES/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe" \
     tests/bin/Release/net48/SmartValidatorServer.Tests.dll -parallel none -noappdomain ${XUNIT_ARGS:-}
 else
   "${XVFB[@]}" mono 002_ArquivoCaambas/src/SmartValidatorServer/bin/Release/net48/SmartValidatorServer.exe > "$RUN/program.log" 2>&1 &
