@@ -120,6 +120,12 @@ INSERT INTO Utilizadores (Nome, Password) VALUES ('admin', 'segredo');");
         return strCodigo;
     }
 
+    /// <summary>The tariff of the BlueTicket event 900 (stubs/BlueTicket/bilhetes.txt).</summary>
+    public static void NovaTarifaBlueTicket()
+    {
+        Exec("INSERT INTO TiposTitulo (NumeroEntradas, CodigoExportacao) VALUES (1, 'B'); INSERT INTO Tarifas (Descricao, ValidadeIni, ValidadeFim, HoraInicio, HoraFim, HoraInicioAbertura, Activa, ValidarEntradas, ValidarSaidas, Tipo, CodigoExportacao, IDEntidade) VALUES ('BlueTicket', '2020-01-01', '2099-12-31', '00:00:00', '23:59:59', '00:00:00', 1, 1, 1, 'S', '900', 1); INSERT INTO TarifasLinhas (IDTarifa, IDTipoTitulo) SELECT MAX(IDTarifa), MAX(IDTipoTitulo) FROM Tarifas, TiposTitulo");
+    }
+
     /// <summary>An employee card (or a client card) with a profile for the zone given; returns the card.</summary>
     public static string NovoCartao(string strTabela = "Funcionarios", int nIDZona = 1)
     {

@@ -76,7 +76,7 @@ public class RegrasTests
     {
         uctrlTerminal ecra = _ambiente.Terminal("B NuxVirtual");
         Assert.Equal("Bilhete Inválido : Bilhete não encontrado", Validar(ecra, "4999999999999").strMensagem);
-        Exec("INSERT INTO TiposTitulo (NumeroEntradas, CodigoExportacao) VALUES (1, 'B'); INSERT INTO Tarifas (Descricao, ValidadeIni, ValidadeFim, HoraInicio, HoraFim, HoraInicioAbertura, Activa, ValidarEntradas, ValidarSaidas, Tipo, CodigoExportacao, IDEntidade) VALUES ('BlueTicket', '2020-01-01', '2099-12-31', '00:00:00', '23:59:59', '00:00:00', 1, 1, 1, 'S', '900', 1); INSERT INTO TarifasLinhas (IDTarifa, IDTipoTitulo) SELECT MAX(IDTarifa), MAX(IDTipoTitulo) FROM Tarifas, TiposTitulo");
+        NovaTarifaBlueTicket();
         Assert.True(Validar(ecra, "4000000000024").bValido);
         Assert.Equal("Bilhete Inválido : 1 Entradas", Validar(ecra, "4000000000024").strMensagem);
     }

@@ -67,7 +67,7 @@ public class TrabalhosTests
     public void Bilhete_BlueTicket_e_validado_no_servico_e_importado()
     {
         uctrlTerminal porta = _ambiente.Terminal("A NuxIO");
-        Exec("INSERT INTO TiposTitulo (NumeroEntradas, CodigoExportacao) VALUES (1, 'B'); INSERT INTO Tarifas (Descricao, ValidadeIni, ValidadeFim, HoraInicio, HoraFim, HoraInicioAbertura, Activa, ValidarEntradas, ValidarSaidas, Tipo, CodigoExportacao, IDEntidade) VALUES ('BlueTicket', '2020-01-01', '2099-12-31', '00:00:00', '23:59:59', '00:00:00', 1, 1, 1, 'S', '900', 1); INSERT INTO TarifasLinhas (IDTarifa, IDTipoTitulo) SELECT MAX(IDTarifa), MAX(IDTipoTitulo) FROM Tarifas, TiposTitulo");
+        NovaTarifaBlueTicket();
         int nEventos = porta._term._eventos.Count;
         Dispositivos("code 127.0.0.2 4000000000017");
         Assert.Equal("Bilhete Válido : Entrada", UltimoEvento(porta, nEventos)._strMensagem);
