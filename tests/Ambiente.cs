@@ -69,6 +69,16 @@ INSERT INTO Utilizadores (Nome, Password) VALUES ('admin', 'segredo');");
         ob.GetType().GetMethod(strMetodo, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(ob, new object[] { ob, EventArgs.Empty });
     }
 
+    /// <summary>Runs a dialog's code on a thread of its own, so that a message box it shows fails the test instead of holding the program.</summary>
+    public static void Dialogo(Action acao)
+    {
+        Thread thread = new Thread(() => acao());
+        thread.SetApartmentState(ApartmentState.STA);
+        thread.IsBackground = true;
+        thread.Start();
+        Assert.True(thread.Join(20000), "the dialog is waiting");
+    }
+
     public static object Exec(string sql)
     {
         using (SqlConnection cnn = new SqlConnection(AValidatorObjects.strConnectionString))

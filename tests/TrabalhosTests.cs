@@ -116,14 +116,13 @@ public class TrabalhosTests
     [Fact]
     public void Real_com_login_regista_as_entradas_do_utilizador()
     {
-        frmLogin login = (frmLogin)_ambiente.Main.Invoke(new Func<frmLogin>(() =>
+        frmLogin login = new frmLogin();
+        Dialogo(() =>
         {
-            frmLogin f = new frmLogin();
-            Campo<TextBox>(f, "txtNome").Text = "admin";
-            Campo<TextBox>(f, "txtPassword").Text = "segredo";
-            Chamar(f, "btnOK_Click");
-            return f;
-        }));
+            Campo<TextBox>(login, "txtNome").Text = "admin";
+            Campo<TextBox>(login, "txtPassword").Text = "segredo";
+            Chamar(login, "btnOK_Click");
+        });
         Assert.Equal(DialogResult.OK, login.DialogResult);
         string strCodigo = NovoBilhete(3);
         AProcessarTicket resultado = Validar(_ambiente.Terminal("A NuxIO"), strCodigo, 2, false, login._nIDUtilizador, 5, 2);
@@ -196,7 +195,7 @@ public class TrabalhosTests
     public void Tarifas_escolhidas_carregam_os_bilhetes_e_contadores()
     {
         string strCodigo = NovoBilhete();
-        int nNos = (int)_ambiente.Main.Invoke(new Func<int>(() =>
+        Dialogo(() =>
         {
             fchSelecionarTarifas f = new fchSelecionarTarifas();
             f.Show();
@@ -205,9 +204,7 @@ public class TrabalhosTests
             no.Checked = true;
             arvore.SelectedNode = no;
             Chamar(f, "btnOK_Click");
-            return arvore.Nodes.Count;
-        }));
-        Assert.True(nNos > 0);
+        });
         Assert.Single(ADataBaseTicket._arTarifas);
         using (var cnn = new System.Data.SqlClient.SqlConnection(AValidatorObjects.strConnectionString))
         {
