@@ -72,8 +72,12 @@ if [ "$MODE" = test ]; then
   "${DEVICES[@]}" --control 5099 < /dev/null > "$RUN/devices.log" 2>&1 &
   PIDS+=($!)
   PACKAGES=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
+  STATUS=0
   timeout 900 "${XVFB[@]}" mono "$PACKAGES/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe" \
-    tests/bin/Release/net48/SmartValidatorServer.Tests.dll -parallel none -noappdomain ${XUNIT_ARGS:-}
+    tests/bin/Release/net48/SmartValidatorServer.Tests.dll -parallel none -noappdomain ${XUNIT_ARGS:-} | tee "$RUN/tests.log" || STATUS=$?
+  sed -n 's/.*Total: \([0-9]*\), Errors: \([0-9]*\), Failed: \([0-9]*\).*/\1 \2 \3/p' "$RUN/tests.log" | tail -n 1 \
+    | { read -r TOTAL ERRORS FAILED; echo "$((TOTAL - ERRORS - FAILED)) passed, $((ERRORS + FAILED)) failed"; }
+  exit $STATUS
 else
   "${XVFB[@]}" mono 002_ArquivoCaambas/src/SmartValidatorServer/bin/Release/net48/SmartValidatorServer.exe > "$RUN/program.log" 2>&1 &
   PIDS+=($!)
