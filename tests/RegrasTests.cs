@@ -95,6 +95,25 @@ public class RegrasTests
     }
 
     [Fact]
+    public void Horario_da_zona_define_o_modo_de_passagem_do_torniquete()
+    {
+        uctrlTerminal torniquete = _ambiente.Terminal("C T1000");
+        Exec("UPDATE ZonasAcesso SET Entrada = 1 WHERE IDZonaAcesso = 1");
+        try
+        {
+            ADataBaseTicket.ProcessarZonasAcessoHorarios(new System.Collections.ArrayList { torniquete._term });
+            Assert.Equal(PassMode.AlwaysOpen, torniquete._term._T1000Properties.LeftPassMode);
+            Esperar(() => Dispositivos("state 127.0.0.4").Contains("left mode 2 right mode 3"));
+        }
+        finally
+        {
+            Exec("UPDATE ZonasAcesso SET Entrada = 0 WHERE IDZonaAcesso = 1");
+            ADataBaseTicket.ProcessarZonasAcessoHorarios(new System.Collections.ArrayList { torniquete._term });
+        }
+        Esperar(() => Dispositivos("state 127.0.0.4").Contains("left mode 3 right mode 3"));
+    }
+
+    [Fact]
     public void Rele_nao_confirmado_nao_regista()
     {
         string strCodigo = NovoBilhete();

@@ -83,7 +83,7 @@ public class TrabalhosTests
         int nEventos = torniquete._term._eventos.Count;
         Dispositivos("code 127.0.0.4 " + strCodigo + " 8");
         Assert.True(UltimoEvento(torniquete, nEventos)._bValido);
-        Assert.Contains("open \"left x1\"", Dispositivos("state 127.0.0.4"));
+        Esperar(() => Dispositivos("state 127.0.0.4").Contains("open \"left x1\""));
         Assert.Equal(0, Contar("SELECT COUNT(*) FROM TerminaisEntradasTitulos WHERE IDTerminal = 3"));
         Dispositivos("left 127.0.0.4");
         Assert.StartsWith("Passagem        Esquerda", UltimoEvento(torniquete, nEventos + 1)._strMensagem);
