@@ -59,7 +59,8 @@ static class Program
         string line;
         while ((line = Console.ReadLine()) != null)
             Console.Write(Command(line));
-        Thread.Sleep(Timeout.Infinite);
+        if (control > 0)
+            Thread.Sleep(Timeout.Infinite);
     }
 
     static void Control(int port)

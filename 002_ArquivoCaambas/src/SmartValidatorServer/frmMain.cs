@@ -132,6 +132,7 @@ namespace SmartValidatorServer
 
         private void T1000_ValueEnteredEvent(object sender, NuxIO.ValueEnteredEventArgs e)
         {
+            // 14 a 16 respondem às propriedades enviadas: só o frmProperties as mostra
             if (e.Type < 14)
                 Processar(TerminalPorEndereco(e.IPAddress, TiposTerminais.T1000), e.Value.Trim(), e.Type);
             foreach (Form form in Application.OpenForms)
