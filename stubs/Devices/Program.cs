@@ -297,7 +297,8 @@ class Controller : Device
             while (true)
             {
                 IPEndPoint from = null;
-                string[] f = Encoding.ASCII.GetString(udp.Receive(ref from)).Split('|');
+                byte[] message = udp.Receive(ref from);
+                string[] f = Encoding.ASCII.GetString(message).Split('|');
                 foreach (Controller c in controllers)
                 {
                     byte[] answer = null;
@@ -306,7 +307,7 @@ class Controller : Device
                         if (f.Length > 1 && f[1] == "SEARCH")
                             answer = Encoding.ASCII.GetBytes($"{c._sn}|FOUND|{c.Address}|{c._mask}|{c._gateway}|60000|{c._mac}|{c._pcIP}");
                         else if (f[0] == c._sn)
-                            answer = c.Answer(Encoding.ASCII.GetBytes(string.Join("|", f)));
+                            answer = c.Answer(message);
                     }
                     if (answer != null)
                         udp.Send(answer, answer.Length, from);

@@ -37,7 +37,7 @@ class TdsSession
                     {
                         case 0x12: Send(PreloginResponse()); break;
                         case 0x10: Send(LoginResponse(payload)); break;
-                        case 0x01: Send(Execute(Encoding.Unicode.GetString(payload, AllHeaders(payload), payload.Length - AllHeaders(payload)), new(), false)); break;
+                        case 0x01: Send(Execute(Encoding.Unicode.GetString(payload.AsSpan(AllHeaders(payload))), new(), false)); break;
                         case 0x03: Send(Rpc(payload)); break;
                         default: Send(new TdsWriter().Done(0xFD, 0x20, 0).ToArray()); break;
                     }
