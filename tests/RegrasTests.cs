@@ -64,6 +64,20 @@ public class RegrasTests
     }
 
     [Fact]
+    public void Cartao_de_cliente_sai_no_terminal_de_entrada_e_saida_e_desconta_o_saldo()
+    {
+        uctrlTerminal porta = _ambiente.Terminal("A NuxIO");
+        string strCliente = NovoCartao("Clientes");
+        Exec("UPDATE Clientes SET CarregamentosSaldo = 1, Saldo = '1900-01-01 01:00:00' WHERE Cartao = '" + strCliente + "'");
+        Assert.Equal("Cartão Válido : Entrada", Validar(porta, strCliente).strMensagem);
+        AProcessarTicket saida = Validar(porta, strCliente);
+        Assert.Equal("Cartão Válido : Saida", saida.strMensagem);
+        Assert.True(saida.bSentidoSaida && saida.bValido);
+        Assert.Equal(1, Contar("SELECT COUNT(*) FROM ZonasAcessoTempos z JOIN Clientes c ON c.IDCliente = z.IDCliente WHERE Saida IS NOT NULL AND Cartao = '" + strCliente + "'"));
+        Assert.True(Convert.ToDateTime(Exec("SELECT Saldo FROM Clientes WHERE Cartao = '" + strCliente + "'")) < new DateTime(1900, 1, 1, 1, 0, 0));
+    }
+
+    [Fact]
     public void Cartao_recusado_quando_nao_existe_ou_o_perfil_e_de_outra_zona()
     {
         uctrlTerminal ecra = _ambiente.Terminal("B NuxVirtual");

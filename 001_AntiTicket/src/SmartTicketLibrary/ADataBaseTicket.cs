@@ -1458,7 +1458,7 @@ WHERE (dbo.Horarios.IDHorario = " + obIDHorario + ") AND (dbo.HorariosLinhas.Dia
                 if (bEntrada && bSaida)
                 {
                     dtUltimaMarcacao = new DataTable();
-                    SqlDataAdapter adapter = new SqlDataAdapter(@"SELECT TOP 1 IDZonaAcessoTempo, Entrada, Saida FROM dbo.ZonasAcessoTempos WHERE (IDCliente=@IDCliente) AND (IDZonaAcesso=@IDZonaAcesso) ORDER BY IDZonaAcessoTempo DESC", myConn);
+                    SqlDataAdapter adapter = new SqlDataAdapter(@"SELECT TOP 1 dbo.ZonasAcessoTempos.IDZonaAcessoTempo, dbo.ZonasAcessoTempos.Entrada, dbo.ZonasAcessoTempos.Saida, dbo.Clientes.Saldo, dbo.Clientes.CarregamentosSaldo FROM dbo.ZonasAcessoTempos INNER JOIN dbo.Clientes ON dbo.ZonasAcessoTempos.IDCliente = dbo.Clientes.IDCliente WHERE (dbo.ZonasAcessoTempos.IDCliente=@IDCliente) AND (dbo.ZonasAcessoTempos.IDZonaAcesso=@IDZonaAcesso) ORDER BY dbo.ZonasAcessoTempos.IDZonaAcessoTempo DESC", myConn);
                     adapter.SelectCommand.Parameters.AddWithValue("@IDCliente", obAProcessarTicket.nIDCliente);
                     adapter.SelectCommand.Parameters.AddWithValue("@IDZonaAcesso", obATerminal._nIDZonaAcesso);
                     adapter.Fill(dtUltimaMarcacao);
