@@ -109,6 +109,21 @@ public class RegrasTests
     }
 
     [Fact]
+    public void Bilhete_sai_pelo_torniquete_T1000_e_regista_na_passagem_direita()
+    {
+        uctrlTerminal torniquete = _ambiente.Terminal("C T1000");
+        string strCodigo = NovoBilhete();
+        Assert.True(Validar(torniquete, strCodigo, 8).bValido);
+        Validar(torniquete, "", 12);
+        AProcessarTicket saida = Validar(torniquete, strCodigo, 9);
+        Assert.True(saida.bSentidoSaida && saida.bValido);
+        int nSaidas = ADataBaseTicket._nBilhetesValidosSaida;
+        Assert.StartsWith("Passagem        Direita", Validar(torniquete, "", 13).strMensagem);
+        Assert.Equal(nSaidas + 1, ADataBaseTicket._nBilhetesValidosSaida);
+        Assert.Equal(1, Contar("SELECT COUNT(*) FROM TerminaisEntradasTitulos WHERE HoraSaida IS NOT NULL AND IDTitulo = " + saida.rowTicket["IDTitulo"]));
+    }
+
+    [Fact]
     public void Horario_da_zona_define_o_modo_de_passagem_do_torniquete()
     {
         uctrlTerminal torniquete = _ambiente.Terminal("C T1000");

@@ -2423,7 +2423,7 @@ AND (dbo.Titulos.Code =  replace(replace(replace(convert(varchar, Data+Hora,120)
                                         switch (obATerminal._LastTipo)
                                         {
                                             case "Bilhetes":
-                                                AValidatorObjects.WriteErrorLog(obATerminal._Lastcommand.Parameters["@IDTitulo"].Value.ToString() + " : Registado Left Passage");
+                                                AValidatorObjects.WriteErrorLog(obATerminal._LastTicket.rowTicket["IDTitulo"].ToString() + " : Registado Left Passage");
                                                 obATerminal._Lastcommand.Connection = new SqlConnection(AValidatorObjects.strConnectionString);
                                                 obATerminal._Lastcommand.Connection.Open();
                                                 obATerminal._Lastcommand.ExecuteNonQuery();
@@ -2486,7 +2486,7 @@ AND (dbo.Titulos.Code =  replace(replace(replace(convert(varchar, Data+Hora,120)
                                         switch (obATerminal._LastTipo)
                                         {
                                             case "Bilhetes":
-                                                AValidatorObjects.WriteErrorLog(obATerminal._Lastcommand.Parameters["@IDTitulo"].Value.ToString() + " : Registado Right Passage");
+                                                AValidatorObjects.WriteErrorLog(obATerminal._LastTicket.rowTicket["IDTitulo"].ToString() + " : Registado Right Passage");
                                                 obATerminal._Lastcommand.Connection = new SqlConnection(AValidatorObjects.strConnectionString);
                                                 obATerminal._Lastcommand.Connection.Open();
                                                 obATerminal._Lastcommand.ExecuteNonQuery();
