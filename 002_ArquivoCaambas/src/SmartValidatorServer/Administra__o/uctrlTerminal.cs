@@ -89,6 +89,9 @@ namespace SmartValidatorServer {
             _term._eventos.Add(new ATerminalEvent(obResultado));
 
             // timer, expirado põe o nlbMensagem vazio e remove o picMensagem
+            if (_temporizador != null) {
+                _temporizador.Dispose();
+            }
             _temporizador = new System.Threading.Timer(new TimerCallback(temporizador_Tick), null, 3000, 3000);
         }
 
