@@ -80,14 +80,15 @@ public class TrabalhosTests
     {
         uctrlTerminal torniquete = _ambiente.Terminal("C T1000");
         string strCodigo = NovoBilhete();
+        string strPassagens = "SELECT COUNT(*) FROM TerminaisEntradasTitulos t JOIN Titulos ON Titulos.IDTitulo = t.IDTitulo WHERE IDTerminal = 3 AND Code LIKE '%" + strCodigo + "'";
         int nEventos = torniquete._term._eventos.Count;
         Dispositivos("code 127.0.0.4 " + strCodigo + " 8");
         Assert.True(UltimoEvento(torniquete, nEventos)._bValido);
         Esperar(() => Dispositivos("state 127.0.0.4").Contains("open \"left x1\""));
-        Assert.Equal(0, Contar("SELECT COUNT(*) FROM TerminaisEntradasTitulos t JOIN Titulos ON Titulos.IDTitulo = t.IDTitulo WHERE IDTerminal = 3 AND Code LIKE '%" + strCodigo + "'"));
+        Assert.Equal(0, Contar(strPassagens));
         Dispositivos("left 127.0.0.4");
         Assert.StartsWith("Passagem        Esquerda", UltimoEvento(torniquete, nEventos + 1)._strMensagem);
-        Assert.Equal(1, Contar("SELECT COUNT(*) FROM TerminaisEntradasTitulos t JOIN Titulos ON Titulos.IDTitulo = t.IDTitulo WHERE IDTerminal = 3 AND Code LIKE '%" + strCodigo + "'"));
+        Assert.Equal(1, Contar(strPassagens));
     }
 
     [Fact]
