@@ -74,7 +74,10 @@ public class RegrasTests
         Assert.Equal("Cartão Válido : Saida", saida.strMensagem);
         Assert.True(saida.bSentidoSaida && saida.bValido);
         Assert.Equal(1, Contar("SELECT COUNT(*) FROM ZonasAcessoTempos z JOIN Clientes c ON c.IDCliente = z.IDCliente WHERE Saida IS NOT NULL AND Cartao = '" + strCliente + "'"));
-        Assert.True(Convert.ToDateTime(Exec("SELECT Saldo FROM Clientes WHERE Cartao = '" + strCliente + "'")) < new DateTime(1900, 1, 1, 1, 0, 0));
+        DateTime dtSaldo = Convert.ToDateTime(Exec("SELECT Saldo FROM Clientes WHERE Cartao = '" + strCliente + "'"));
+        Assert.True(dtSaldo < new DateTime(1900, 1, 1, 1, 0, 0) && dtSaldo > new DateTime(1900, 1, 1, 0, 59, 0), "Saldo " + dtSaldo);
+        DateTime dtDuracao = Convert.ToDateTime(Exec("SELECT Duracao FROM ZonasAcessoTempos z JOIN Clientes c ON c.IDCliente = z.IDCliente WHERE Cartao = '" + strCliente + "'"));
+        Assert.True(dtDuracao >= new DateTime(1900, 1, 1) && dtDuracao < new DateTime(1900, 1, 1, 0, 1, 0), "Duracao " + dtDuracao);
     }
 
     [Fact]

@@ -1382,7 +1382,7 @@ WHERE (dbo.Horarios.IDHorario = " + obIDHorario + ") AND (dbo.HorariosLinhas.Dia
                 DateTime dtEntrada = Convert.ToDateTime(dtUltimaMarcacao.Rows[0]["Entrada"]);
                 DateTime dtMarcacaoSaida = obAProcessarTicket.dtMarcacao;
 
-                TimeSpan tsDuracao = dtMarcacaoSaida.Subtract(dtEntrada);
+                TimeSpan tsDuracao = dtMarcacaoSaida.TimeOfDay.Subtract(dtEntrada.TimeOfDay);
 
                 obAProcessarTicket.strMensagem = "Cartão Válido   Saída";
                 if (Open(obATerminal, obAProcessarTicket) == 1)
@@ -1578,7 +1578,7 @@ WHERE (dbo.Horarios.IDHorario = " + obIDHorario + ") AND (dbo.HorariosLinhas.Dia
                 DateTime dtEntrada = Convert.ToDateTime(dtUltimaMarcacao.Rows[0]["Entrada"]);
                 DateTime dtMarcacaoSaida = obAProcessarTicket.dtMarcacao;
 
-                TimeSpan tsDuracao = dtMarcacaoSaida.Subtract(dtEntrada);
+                TimeSpan tsDuracao = dtMarcacaoSaida.TimeOfDay.Subtract(dtEntrada.TimeOfDay);
 
                 if (Open(obATerminal, obAProcessarTicket) == 1)
                 {
