@@ -68,15 +68,16 @@ public class RegrasTests
     {
         uctrlTerminal porta = _ambiente.Terminal("A NuxIO");
         string strCliente = NovoCartao("Clientes");
+        string strTempos = " FROM ZonasAcessoTempos z JOIN Clientes c ON c.IDCliente = z.IDCliente WHERE Cartao = '" + strCliente + "'";
         Exec("UPDATE Clientes SET CarregamentosSaldo = 1, Saldo = '1900-01-01 01:00:00' WHERE Cartao = '" + strCliente + "'");
         Assert.Equal("Cartão Válido : Entrada", Validar(porta, strCliente).strMensagem);
         AProcessarTicket saida = Validar(porta, strCliente);
         Assert.Equal("Cartão Válido : Saida", saida.strMensagem);
         Assert.True(saida.bSentidoSaida && saida.bValido);
-        Assert.Equal(1, Contar("SELECT COUNT(*) FROM ZonasAcessoTempos z JOIN Clientes c ON c.IDCliente = z.IDCliente WHERE Saida IS NOT NULL AND Cartao = '" + strCliente + "'"));
+        Assert.Equal(1, Contar("SELECT COUNT(*)" + strTempos + " AND Saida IS NOT NULL"));
         DateTime dtSaldo = Convert.ToDateTime(Exec("SELECT Saldo FROM Clientes WHERE Cartao = '" + strCliente + "'"));
         Assert.True(dtSaldo < new DateTime(1900, 1, 1, 1, 0, 0) && dtSaldo > new DateTime(1900, 1, 1, 0, 59, 0), "Saldo " + dtSaldo);
-        DateTime dtDuracao = Convert.ToDateTime(Exec("SELECT Duracao FROM ZonasAcessoTempos z JOIN Clientes c ON c.IDCliente = z.IDCliente WHERE Cartao = '" + strCliente + "'"));
+        DateTime dtDuracao = Convert.ToDateTime(Exec("SELECT Duracao" + strTempos));
         Assert.True(dtDuracao >= new DateTime(1900, 1, 1) && dtDuracao < new DateTime(1900, 1, 1, 0, 1, 0), "Duracao " + dtDuracao);
     }
 
