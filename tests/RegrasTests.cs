@@ -26,6 +26,10 @@ public class RegrasTests
         Assert.Equal("Bilhete Inválido : Não existe", Validar(ecra, "999999999999999999999999").strMensagem);
         Assert.Equal("Bilhete Inválido : Eliminado", Validar(ecra, NovoBilhete(nEliminado: 1)).strMensagem);
         Assert.Equal("Bilhete Inválido : Datas da tarifa", Validar(ecra, NovoBilhete(1, "ValidadeIni, ValidadeFim", "'2020-01-01', '2021-12-31'")).strMensagem);
+        string strExpirado = NovoBilhete(), strDentroDaValidade = NovoBilhete();
+        Exec("UPDATE TiposTitulo SET ValidadeDias = 1 WHERE IDTipoTitulo = (SELECT MAX(IDTipoTitulo) - 1 FROM TiposTitulo); UPDATE TiposTitulo SET ValidadeDias = 36500 WHERE IDTipoTitulo = (SELECT MAX(IDTipoTitulo) FROM TiposTitulo)");
+        Assert.Equal("Bilhete Inválido : Fora de validade", Validar(ecra, strExpirado).strMensagem);
+        Assert.True(Validar(ecra, strDentroDaValidade).bValido);
         string strCodigo = NovoBilhete();
         Assert.True(Validar(ecra, strCodigo).bValido);
         AProcessarTicket segunda = Validar(ecra, strCodigo);
@@ -82,6 +86,32 @@ public class RegrasTests
     }
 
     [Fact]
+    public void Modo_ciclico_regista_as_entradas_restantes_e_sai_pelas_que_estao_abertas()
+    {
+        uctrlTerminal ecra = _ambiente.Terminal("B NuxVirtual");
+        string strCodigo = NovoBilhete(3);
+        string strEntradas = "SELECT COUNT(*) FROM TerminaisEntradasTitulos t JOIN Titulos ON Titulos.IDTitulo = t.IDTitulo WHERE Code LIKE '%" + strCodigo + "'";
+        ecra._term._bAtivarModoCiclico = true;
+        try
+        {
+            Assert.True(Validar(ecra, strCodigo).bValido);
+            Esperar(() => Contar(strEntradas) == 3);
+            Exec("UPDATE TerminaisEntradasTitulos SET DataSaida = '2026-01-15', HoraSaida = '1900-01-01 08:00:00' WHERE IDEntrada = (SELECT MIN(IDEntrada) FROM TerminaisEntradasTitulos t JOIN Titulos ON Titulos.IDTitulo = t.IDTitulo WHERE Code LIKE '%" + strCodigo + "')");
+            ecra._term._bEntrada = false;
+            ecra._term._bSaida = true;
+            Assert.Equal("Bilhete Válido : Saída", Validar(ecra, strCodigo).strMensagem);
+        }
+        finally
+        {
+            ecra._term._bAtivarModoCiclico = false;
+            ecra._term._bEntrada = true;
+            ecra._term._bSaida = false;
+        }
+        Assert.Equal(3, Contar(strEntradas + " AND HoraSaida IS NOT NULL"));
+        Assert.Equal(1, Contar(strEntradas + " AND HoraSaida = '1900-01-01 08:00:00'"));
+    }
+
+    [Fact]
     public void Cartao_recusado_quando_nao_existe_ou_o_perfil_e_de_outra_zona()
     {
         uctrlTerminal ecra = _ambiente.Terminal("B NuxVirtual");
@@ -95,6 +125,7 @@ public class RegrasTests
         uctrlTerminal ecra = _ambiente.Terminal("B NuxVirtual");
         Assert.Equal("Bilhete Inválido : Bilhete não encontrado", Validar(ecra, "4999999999999").strMensagem);
         NovaTarifaBlueTicket();
+        Exec("UPDATE TiposTitulo SET ValidadeDias = 1 WHERE CodigoExportacao = 'B'");
         Assert.True(Validar(ecra, "4000000000024").bValido);
         Assert.Equal("Bilhete Inválido : 1 Entradas", Validar(ecra, "4000000000024").strMensagem);
     }
@@ -131,16 +162,23 @@ public class RegrasTests
     public void Horario_da_zona_define_o_modo_de_passagem_do_torniquete()
     {
         uctrlTerminal torniquete = _ambiente.Terminal("C T1000");
-        Exec("UPDATE ZonasAcesso SET Entrada = 1 WHERE IDZonaAcesso = 1");
+        Exec("UPDATE ZonasAcesso SET Entrada = 1, IDHorario = 1");
         try
         {
             ADataBaseTicket.ProcessarZonasAcessoHorarios(new System.Collections.ArrayList { torniquete._term });
             Assert.Equal(PassMode.AlwaysOpen, torniquete._term._T1000Properties.LeftPassMode);
             Esperar(() => Dispositivos("state 127.0.0.4").Contains("left mode 2 right mode 3"));
+            torniquete._term._nIDZonaAcesso = -1;
+            ADataBaseTicket.ProcessarZonasAcessoHorarios(new System.Collections.ArrayList { torniquete._term });
+            Assert.Equal(PassMode.Controlled, torniquete._term._T1000Properties.LeftPassMode);
+            torniquete._term._nIDZonaAcesso = 2;
+            ADataBaseTicket.ProcessarZonasAcessoHorarios(new System.Collections.ArrayList { torniquete._term });
+            Assert.Equal(PassMode.AlwaysOpen, torniquete._term._T1000Properties.LeftPassMode);
         }
         finally
         {
-            Exec("UPDATE ZonasAcesso SET Entrada = 0 WHERE IDZonaAcesso = 1");
+            torniquete._term._nIDZonaAcesso = 1;
+            Exec("UPDATE ZonasAcesso SET Entrada = 0; UPDATE ZonasAcesso SET IDHorario = NULL WHERE IDZonaAcesso = 2");
             ADataBaseTicket.ProcessarZonasAcessoHorarios(new System.Collections.ArrayList { torniquete._term });
         }
         Esperar(() => Dispositivos("state 127.0.0.4").Contains("left mode 3 right mode 3"));
@@ -187,5 +225,16 @@ public class RegrasTests
         Dispositivos("code 127.0.0.2 " + strCodigo);
         Esperar(() => porta._term._eventos.Count > nEventos + 1);
         Assert.Equal("Bilhete Válido : Saída", porta._term._eventos.Last()._strMensagem);
+
+        // The list held by another thread: a new code gives up after 1 s, a code's timer tries again until it has the list
+        new ACodigoRepetido("repetido " + strCodigo, 0.5m);
+        ManualResetEvent ocupada = new ManualResetEvent(false);
+        Thread outra = new Thread(() => { lock (AValidatorObjects._arCodigosRepetidos) { ocupada.Set(); Thread.Sleep(2500); } });
+        outra.Start();
+        ocupada.WaitOne();
+        new ACodigoRepetido("novo " + strCodigo, 1);
+        outra.Join();
+        Assert.DoesNotContain("novo " + strCodigo, AValidatorObjects._arCodigosRepetidos.Cast<string>());
+        Esperar(() => !AValidatorObjects._arCodigosRepetidos.Contains("repetido " + strCodigo));
     }
 }

@@ -214,6 +214,7 @@ public class TrabalhosTests
         }
         Assert.True(ADataBaseTicket._hBilhetes.ContainsKey("20260115100000" + strCodigo));
         Assert.Equal(1, ADataBaseTicket._nBilhetesEmitidos);
+        Assert.True(Validar(_ambiente.Terminal("B NuxVirtual"), "20260115100000" + strCodigo).bValido);
         ADataBaseTicket._arTarifas.Clear();
     }
 
@@ -255,6 +256,28 @@ INSERT INTO PontosVendaMovimentos (PontoVenda, IDCaixa, Utilizador, Data, Hora, 
         Assert.Equal(Contar("SELECT COUNT(DISTINCT IDTitulo) FROM TerminaisEntradasTitulos WHERE DataEntrada = '" + DateTime.Today.ToString("yyyy-MM-dd") + "'"), ADataBaseTicket._nBilhetesValidosEntrada);
         _ambiente.Main.Invoke(new MethodInvoker(_ambiente.Main.AtualizarEstatistica));
         Assert.Contains("Bilhetes E/S: " + ADataBaseTicket._nBilhetesValidosEntrada + "/", Campo<Label>(_ambiente.Main, "lblEstatistica").Text);
+
+        Validar(_ambiente.Terminal("A NuxIO"), NovoCartao());
+        DataTable tarifas = new DataTable();
+        tarifas.Columns.Add("IDTarifa");
+        foreach (string strTarifa in new[] { NovoBilhete(1, "ValidadeIni, ValidadeFim", "'2020-01-01', '2021-12-31'"), NovoBilhete(1, "ValidadeIni, ValidadeFim", "'2099-01-01', '2099-12-31'") })
+            tarifas.Rows.Add(Exec("SELECT IDTarifa FROM Titulos WHERE Code LIKE '%" + strTarifa + "'"));
+        ADataBaseTicket._arTarifas = new ArrayList(tarifas.Rows);
+        try
+        {
+            using (var cnn = new System.Data.SqlClient.SqlConnection(AValidatorObjects.strConnectionString))
+            {
+                cnn.Open();
+                ADataBaseTicket.LoadEstatistica(cnn);
+                Assert.Equal(Contar("SELECT COUNT(*) FROM TerminaisMarcacoesAcesso WHERE MarcacaoValida = 1 AND Tipo = 'EN'"), ADataBaseTicket._nCartoesValidosEntrada);
+                Exec("UPDATE Tarifas SET Activa = 0 WHERE IDTarifa IN (" + tarifas.Rows[0][0] + ", " + tarifas.Rows[1][0] + ")");
+                ADataBaseTicket.LoadEstatistica(cnn);
+            }
+        }
+        finally
+        {
+            ADataBaseTicket._arTarifas.Clear();
+        }
     }
 
     [Fact]

@@ -158,10 +158,10 @@ namespace SmartTicketLibrary
                     strWhere += dr["IDTarifa"].ToString();
                 }
 
-                SqlCommand command = new SqlCommand("SELECT  ValidadeIni + HoraInicio - HoraInicioAbertura FROM dbo.Tarifas WHERE IDTarifa IN (" + strWhere + ") AND (Activa = 1)", myconn);
+                SqlCommand command = new SqlCommand("SELECT  MIN(ValidadeIni + HoraInicio - HoraInicioAbertura) FROM dbo.Tarifas WHERE IDTarifa IN (" + strWhere + ") AND (Activa = 1)", myconn);
                 object obValidadeIni = command.ExecuteScalar();
 
-                command = new SqlCommand("SELECT  ValidadeFim + HoraFim + HoraInicioAbertura FROM dbo.Tarifas WHERE IDTarifa IN (" + strWhere + ") AND (Activa = 1)", myconn);
+                command = new SqlCommand("SELECT  MAX(ValidadeFim + HoraFim + HoraInicioAbertura) FROM dbo.Tarifas WHERE IDTarifa IN (" + strWhere + ") AND (Activa = 1)", myconn);
                 object obValidadeFim = command.ExecuteScalar();
 
                 if (obValidadeIni != DBNull.Value && obValidadeFim != DBNull.Value)
@@ -245,6 +245,8 @@ namespace SmartTicketLibrary
                     '1900-1-1') AS HoraInicio, dbo.Tarifas.HoraFim, dbo.Tarifas.ValidadeIni, dbo.Tarifas.ValidadeFim, dbo.Tarifas.ValidarEntradas, 
                     dbo.Tarifas.ValidarSaidas, dbo.Tarifas.EntradasIlimitadas, dbo.TiposTitulo.NumeroEntradas, dbo.TiposTitulo.EntradaDia, dbo.TiposTitulo.Entrada1Dia, 
                     dbo.TiposTitulo.ExpirarEntradas, dbo.TiposTitulo.Ativar2Reles, dbo.Tarifas.IDPerfilAcesso, dbo.Titulos.Code, dbo.TiposTitulo.ValidadeDias 
+                    , dbo.TiposTitulo.ValidarTerminaisCancela, dbo.TiposTitulo.ValidarDatas, dbo.TiposTitulo.ValidarHoras, dbo.TiposTitulo.ValidarDataInicio, dbo.TiposTitulo.ValidarDataFim, dbo.TiposTitulo.ValidarHoraInicio, dbo.TiposTitulo.ValidarHoraFim, dbo.TiposTitulo.ValidarEmissao
+                    , dbo.Titulos.ValidadeDataInicio, dbo.Titulos.ValidadeDataFim, dbo.Titulos.ValidadeHoraInicio, dbo.Titulos.ValidadeHoraFim
 FROM         dbo.TiposTitulo INNER JOIN
                     dbo.TarifasLinhas ON dbo.TiposTitulo.IDTipoTitulo = dbo.TarifasLinhas.IDTipoTitulo LEFT OUTER JOIN
                     dbo.Tarifas ON dbo.TarifasLinhas.IDTarifa = dbo.Tarifas.IDTarifa RIGHT OUTER JOIN
@@ -960,11 +962,9 @@ AND (dbo.HorariosLinhas.HoraInicio <= '" + DateTime.Now.ToLongTimeString() + "')
                                     }
                                 }
                             }
-
-                            break;
                         }
                     }
-                    else
+                    //Terminais fora das zonas com acesso livre
                     {
                         for (int i = 0; i < arTerminais.Count; i++)
                         {
@@ -973,7 +973,7 @@ AND (dbo.HorariosLinhas.HoraInicio <= '" + DateTime.Now.ToLongTimeString() + "')
                             PassMode LeftPassMode = obATerminal._bEntrada ? PassMode.Controlled : PassMode.AlwaysClosed;
                             PassMode RightPassMode = obATerminal._bSaida ? PassMode.Controlled : PassMode.AlwaysClosed;
 
-                            if (obATerminal._T1000Properties != null)
+                            if (obATerminal._T1000Properties != null && dtZonasAcessoHorarios.Select("IDZonaAcesso=" + obATerminal._nIDZonaAcesso).Length == 0)
                             {
 
                                 if (obATerminal._T1000Properties.LeftPassMode != LeftPassMode || obATerminal._T1000Properties.RightPassMode != RightPassMode)
@@ -1647,7 +1647,7 @@ dbo.Titulos.IDTarifaLinha, ISNULL(dbo.Tarifas.HoraInicio - dbo.Tarifas.HoraInici
 dbo.Tarifas.ValidarEntradas, dbo.Tarifas.ValidarSaidas, dbo.Tarifas.EntradasIlimitadas, dbo.TiposTitulo.NumeroEntradas, 
 dbo.TiposTitulo.EntradaDia,dbo.TiposTitulo.Entrada1Dia, dbo.TiposTitulo.ExpirarEntradas, dbo.TiposTitulo.Ativar2Reles, dbo.Tarifas.IDPerfilAcesso, dbo.TiposTitulo.ValidadeDias, dbo.TiposTitulo.ValidarTerminaisCancela,
 dbo.TiposTitulo.ValidarDatas, dbo.TiposTitulo.ValidarHoras, dbo.TiposTitulo.ValidarDataInicio, dbo.TiposTitulo.ValidarDataFim, dbo.TiposTitulo.ValidarHoraInicio, dbo.TiposTitulo.ValidarHoraFim,
-dbo.Titulos.ValidadeDataInicio, dbo.Titulos.ValidadeDataFim, dbo.Titulos.ValidadeHoraInicio, dbo.Titulos.ValidadeHoraFim, dbo.TiposTitulo.ValidarEmissao
+dbo.Titulos.ValidadeDataInicio, dbo.Titulos.ValidadeDataFim, dbo.Titulos.ValidadeHoraInicio, dbo.Titulos.ValidadeHoraFim, dbo.TiposTitulo.ValidarEmissao, dbo.Titulos.Data
 FROM dbo.TiposTitulo INNER JOIN
                   dbo.TarifasLinhas ON dbo.TiposTitulo.IDTipoTitulo = dbo.TarifasLinhas.IDTipoTitulo LEFT OUTER JOIN
                   dbo.Tarifas ON dbo.TarifasLinhas.IDTarifa = dbo.Tarifas.IDTarifa RIGHT OUTER JOIN
@@ -2047,13 +2047,15 @@ AND (dbo.Titulos.Code =  replace(replace(replace(convert(varchar, Data+Hora,120)
             AProcessarTicket ticket = obAProcessarTicket;
 
             Task.Run(async () => {
+                using SqlConnection myConnCiclo = new SqlConnection(AValidatorObjects.strConnectionString);
+                myConnCiclo.Open();
 
                 for (int i = 0; i < nEntradasDisp; i++)
                 {
                     await Task.Delay(1000 * ter._nTempoAbertura);
                     Open(ter, ticket);
 
-                    SqlCommand myCommand = new SqlCommand("INSERT INTO TerminaisEntradasTitulos(IDTitulo,DataEntrada,HoraEntrada,IDTerminal,IDTarifaLinha,IDEntidade) VALUES(@IDTitulo,@Data,@HoraEntrada,@IDTerminal,@IDTarifaLinha,@IDEntidade)", myConn);
+                    SqlCommand myCommand = new SqlCommand("INSERT INTO TerminaisEntradasTitulos(IDTitulo,DataEntrada,HoraEntrada,IDTerminal,IDTarifaLinha,IDEntidade) VALUES(@IDTitulo,@Data,@HoraEntrada,@IDTerminal,@IDTarifaLinha,@IDEntidade)", myConnCiclo);
                     myCommand.Parameters.AddWithValue("@IDTitulo", ticket.rowTicket["IDTitulo"]);
                     myCommand.Parameters.AddWithValue("@Data", ticket.dtMarcacao.Date);
                     myCommand.Parameters.AddWithValue("@HoraEntrada", new DateTime(1900, 1, 1, ticket.dtMarcacao.Hour, ticket.dtMarcacao.Minute, 0));
@@ -2073,7 +2075,7 @@ AND (dbo.Titulos.Code =  replace(replace(replace(convert(varchar, Data+Hora,120)
             ATerminal ter = obATerminal;
             AProcessarTicket ticket = obAProcessarTicket;
 
-            foreach (DataRow dr in dtUltimaMarcacao.Select("IDEntrada<>"+nIDEntrada))
+            foreach (DataRow dr in dtUltimaMarcacao.Select("IDEntrada<>"+nIDEntrada + " AND HoraSaida IS NULL"))
             {
                 SqlCommand myCommand1 = new SqlCommand("UPDATE TerminaisEntradasTitulos SET DataSaida=@DataSaida,HoraSaida=@HoraSaida,Duracao=@Duracao WHERE IDEntrada=@IDEntrada", myConn);
                 myCommand1.Parameters.AddWithValue("@DataSaida", new DateTime(dtMarcacaoSaida.Year, dtMarcacaoSaida.Month, dtMarcacaoSaida.Day, 0, 0, 0));
@@ -2230,7 +2232,7 @@ AND (dbo.Titulos.Code =  replace(replace(replace(convert(varchar, Data+Hora,120)
 
                                         if (nRegisto > 0)
                                         {
-                                            foreach (DataRow dr in dtUltimaMarcacao.Select("IDEntrada<>" + dataRow["IDEntrada"]))
+                                            foreach (DataRow dr in dtUltimaMarcacao.Select("IDEntrada<>" + dataRow["IDEntrada"] + " AND HoraSaida IS NULL"))
                                             {
                                                 if (nRegisto <= 0)
                                                     break;
@@ -2611,7 +2613,7 @@ AND (dbo.Titulos.Code =  replace(replace(replace(convert(varchar, Data+Hora,120)
                     SqlDataAdapter adapter11 = new SqlDataAdapter(@"SELECT  TOP (1) '' AS IDTitulo, NULL AS Eliminado, NULL AS Saldo,  dbo.TarifasLinhas.IDTarifaLinha, ISNULL(dbo.Tarifas.HoraInicio - dbo.Tarifas.HoraInicioAbertura, '1900-1-1') AS HoraInicio, dbo.Tarifas.HoraFim, dbo.Tarifas.ValidadeIni, dbo.Tarifas.ValidadeFim, 
                          dbo.Tarifas.ValidarEntradas, dbo.Tarifas.ValidarSaidas, dbo.Tarifas.EntradasIlimitadas, dbo.TiposTitulo.NumeroEntradas, dbo.TiposTitulo.EntradaDia, dbo.TiposTitulo.Entrada1Dia, 
                          dbo.TiposTitulo.ExpirarEntradas, dbo.TiposTitulo.Ativar2Reles, dbo.Tarifas.IDPerfilAcesso, dbo.TiposTitulo.ValidadeDias, dbo.Tarifas.IDEntidade
-                         , dbo.TiposTitulo.ValidarTerminaisCancela, dbo.TiposTitulo.ValidarDatas, dbo.TiposTitulo.ValidarHoras, dbo.TiposTitulo.ValidarDataInicio, dbo.TiposTitulo.ValidarDataFim, dbo.TiposTitulo.ValidarHoraInicio, dbo.TiposTitulo.ValidarHoraFim, dbo.TiposTitulo.ValidarEmissao, NULL AS TipoTarifa
+                         , dbo.TiposTitulo.ValidarTerminaisCancela, dbo.TiposTitulo.ValidarDatas, dbo.TiposTitulo.ValidarHoras, dbo.TiposTitulo.ValidarDataInicio, dbo.TiposTitulo.ValidarDataFim, dbo.TiposTitulo.ValidarHoraInicio, dbo.TiposTitulo.ValidarHoraFim, dbo.TiposTitulo.ValidarEmissao, NULL AS TipoTarifa, GETDATE() AS Data
 FROM            dbo.TiposTitulo INNER JOIN
                          dbo.TarifasLinhas ON dbo.TiposTitulo.IDTipoTitulo = dbo.TarifasLinhas.IDTipoTitulo INNER JOIN
                          dbo.Tarifas ON dbo.TarifasLinhas.IDTarifa = dbo.Tarifas.IDTarifa WHERE (dbo.Tarifas.Activa = 1) AND (dbo.Tarifas.CodigoExportacao = @CodigoExportacao) AND dbo.TiposTitulo.CodigoExportacao='B'", myConn);
@@ -2638,7 +2640,7 @@ FROM            dbo.TiposTitulo INNER JOIN
                 SqlDataAdapter adapter11 = new SqlDataAdapter(@"SELECT  TOP (1) '' AS IDTitulo, NULL AS Eliminado,  NULL AS Saldo, dbo.TarifasLinhas.IDTarifaLinha, ISNULL(dbo.Tarifas.HoraInicio - dbo.Tarifas.HoraInicioAbertura, '1900-1-1') AS HoraInicio, dbo.Tarifas.HoraFim, dbo.Tarifas.ValidadeIni, dbo.Tarifas.ValidadeFim, 
                          dbo.Tarifas.ValidarEntradas, dbo.Tarifas.ValidarSaidas, dbo.Tarifas.EntradasIlimitadas, dbo.TiposTitulo.NumeroEntradas, dbo.TiposTitulo.EntradaDia, dbo.TiposTitulo.Entrada1Dia, 
                          dbo.TiposTitulo.ExpirarEntradas, dbo.TiposTitulo.Ativar2Reles, dbo.Tarifas.IDPerfilAcesso, dbo.TiposTitulo.ValidadeDias, dbo.Tarifas.IDEntidade
-                         , dbo.TiposTitulo.ValidarTerminaisCancela, dbo.TiposTitulo.ValidarDatas, dbo.TiposTitulo.ValidarHoras, dbo.TiposTitulo.ValidarDataInicio, dbo.TiposTitulo.ValidarDataFim, dbo.TiposTitulo.ValidarHoraInicio, dbo.TiposTitulo.ValidarHoraFim, dbo.TiposTitulo.ValidarEmissao, NULL AS TipoTarifa
+                         , dbo.TiposTitulo.ValidarTerminaisCancela, dbo.TiposTitulo.ValidarDatas, dbo.TiposTitulo.ValidarHoras, dbo.TiposTitulo.ValidarDataInicio, dbo.TiposTitulo.ValidarDataFim, dbo.TiposTitulo.ValidarHoraInicio, dbo.TiposTitulo.ValidarHoraFim, dbo.TiposTitulo.ValidarEmissao, NULL AS TipoTarifa, GETDATE() AS Data
 FROM            dbo.TiposTitulo INNER JOIN
                          dbo.TarifasLinhas ON dbo.TiposTitulo.IDTipoTitulo = dbo.TarifasLinhas.IDTipoTitulo INNER JOIN
                          dbo.Tarifas ON dbo.TarifasLinhas.IDTarifa = dbo.Tarifas.IDTarifa WHERE (dbo.Tarifas.Activa = 1) AND (dbo.Tarifas.Tipo = 'S') AND (dbo.Tarifas.CodigoExportacao = @CodigoExportacao) AND dbo.TiposTitulo.CodigoExportacao='B'", myConn);

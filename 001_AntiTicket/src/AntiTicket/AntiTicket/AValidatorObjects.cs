@@ -100,6 +100,7 @@ namespace SmartTicketLibrary
                 strPassword = AEncript.Decrypt(localKey.GetValue("Password", AEncript.Encrypt("", "<passphrase>", "<salt-value>", "SHA1", 2, "<init-vector-16>", 256)).ToString(), "<passphrase>", "<salt-value>", "SHA1", 2, "<init-vector-16>", 256);
                 strDatabase = localKey.GetValue("Database", "").ToString();
                 nWindowsAutentication = Convert.ToInt32(localKey.GetValue("WindowsAutentication", 0));
+                localKey.Close();
             }
 
             //Alterar a connection string com os valores assumidos

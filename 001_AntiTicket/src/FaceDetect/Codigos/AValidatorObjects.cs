@@ -33,6 +33,7 @@ namespace SmartTicketLibrary
             if (!Monitor.TryEnter(_objLock, TimeSpan.FromSeconds(1)))
             {
                 this.Dispose();
+                return;
             }
             try
             {
@@ -55,6 +56,7 @@ namespace SmartTicketLibrary
             if (!Monitor.TryEnter(_objLock, TimeSpan.FromSeconds(1)))
             {
                 this._temporizador = new System.Threading.Timer(new TimerCallback(this.temporizadorCodigoRepetido_Tick), state, 0, 0);
+                return;
             }
             try
             {

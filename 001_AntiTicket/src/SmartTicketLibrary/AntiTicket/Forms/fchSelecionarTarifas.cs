@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Data;
 using System.Data.SqlClient;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace SmartTicketLibrary
@@ -36,7 +37,7 @@ namespace SmartTicketLibrary
 
         private void btnOK_Click(object sender, EventArgs e)
         {
-            if (treeTarifas.SelectedNode == null)
+            if (!treeTarifas.Nodes.Cast<TreeNode>().Any(n => n.Checked))
             {
                 MessageBox.Show("Tem de seleccionar pelo menos uma tarifa");
                 return;
