@@ -46,8 +46,6 @@ INSERT INTO Utilizadores (Nome, Password) VALUES ('admin', 'segredo');");
 
     public void Dispose()
     {
-        // Each panel clears its message 3 s after showing it (uctrlTerminal's timer): close after that
-        Thread.Sleep(3500);
         Main.Invoke(new MethodInvoker(Main.Close));
     }
 

@@ -50,6 +50,18 @@ public class TrabalhosTests
         Assert.Equal("E:" + (nPainel + 1), Campo<ToolStripStatusLabel>(porta, "tsEntradas").Text);
         Assert.Equal(1, Contar("SELECT COUNT(*) FROM TerminaisEntradasTitulos t JOIN Titulos ON Titulos.IDTitulo = t.IDTitulo WHERE IDTerminal = 1 AND Code LIKE '%" + strCodigo + "'"));
         Assert.Equal(nEntradas + 1, ADataBaseTicket._nBilhetesValidosEntrada);
+
+        // A panel closed within the 3 s of its message
+        _ambiente.Main.Invoke(new MethodInvoker(() =>
+        {
+            Form janela = new Form();
+            uctrlTerminal painel = new uctrlTerminal { _term = new ATerminal() };
+            janela.Controls.Add(painel);
+            janela.Show();
+            painel.SetEvento(new AProcessarTicket { strCodigo = strCodigo, strMensagem = "Teste", dtMarcacao = DateTime.Now });
+            janela.Close();
+        }));
+        System.Threading.Thread.Sleep(3500);
     }
 
     [Fact]
@@ -172,6 +184,7 @@ public class TrabalhosTests
         }));
         Assert.Contains("right mode 1", Dispositivos("state 127.0.0.4"));
         Assert.Equal(PassMode.AlwaysClosed, torniquete._term._T1000Properties.RightPassMode);
+        Assert.Equal("Bem-vindo", torniquete._term._T1000Properties.LCDLine1);
         Esperar(() => (bool)_ambiente.Main.Invoke(new Func<bool>(() => Campo<ListBox>(propriedades, "listBox").Items.Contains("OK"))));
         _ambiente.Main.Invoke(new MethodInvoker(() =>
         {

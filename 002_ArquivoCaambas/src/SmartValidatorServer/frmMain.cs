@@ -89,18 +89,20 @@ namespace SmartValidatorServer
         /// </summary>
         private void LerDefinicoes()
         {
-            RegistryKey localKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\SmartTicket\\Validator\\");
-            if (localKey == null)
-                return;
-            foreach (string strCampo in new string[] { "_nIgnorarCodigoRepetido", "_bEntradasIlimitadasAutorizados", "_bBilhetesBlueTicket", "_bDesligarAcessosLivres", "_bNaoRegistarPassagens", "_nBarcodeBilhetes", "_nBarcodeImportados", "_nBarcodeAcessos", "_strUtilizador", "_strPassword" })
+            using (RegistryKey localKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\SmartTicket\\Validator\\"))
             {
-                FieldInfo campo = typeof(AValidatorObjects).GetField(strCampo);
-                object obValor = localKey.GetValue(strCampo.Substring(strCampo.StartsWith("_str") ? 4 : 2), campo.GetValue(null));
-                campo.SetValue(null, Convert.ChangeType(obValor, campo.FieldType, CultureInfo.InvariantCulture));
+                if (localKey == null)
+                    return;
+                foreach (string strCampo in new string[] { "_nIgnorarCodigoRepetido", "_bEntradasIlimitadasAutorizados", "_bBilhetesBlueTicket", "_bDesligarAcessosLivres", "_bNaoRegistarPassagens", "_nBarcodeBilhetes", "_nBarcodeImportados", "_nBarcodeAcessos", "_strUtilizador", "_strPassword" })
+                {
+                    FieldInfo campo = typeof(AValidatorObjects).GetField(strCampo);
+                    object obValor = localKey.GetValue(strCampo.Substring(strCampo.StartsWith("_str") ? 4 : 2), campo.GetValue(null));
+                    campo.SetValue(null, Convert.ChangeType(obValor, campo.FieldType, CultureInfo.InvariantCulture));
+                }
+                _nPortaNuxIO = Convert.ToInt32(localKey.GetValue("PortaNuxIO", _nPortaNuxIO));
+                _nPortaT1000 = Convert.ToInt32(localKey.GetValue("PortaT1000", _nPortaT1000));
+                _nIntervaloEstado = Convert.ToInt32(localKey.GetValue("IntervaloEstado", _nIntervaloEstado));
             }
-            _nPortaNuxIO = Convert.ToInt32(localKey.GetValue("PortaNuxIO", _nPortaNuxIO));
-            _nPortaT1000 = Convert.ToInt32(localKey.GetValue("PortaT1000", _nPortaT1000));
-            _nIntervaloEstado = Convert.ToInt32(localKey.GetValue("IntervaloEstado", _nIntervaloEstado));
         }
 
         private uctrlTerminal TerminalPorEndereco(string strEndereco, params TiposTerminais[] modelos)
@@ -124,8 +126,8 @@ namespace SmartValidatorServer
                 {
                     if (AValidatorObjects._arCodigosRepetidos.Contains(strValor))
                         return;
+                    new ACodigoRepetido(strValor, AValidatorObjects._nIgnorarCodigoRepetido);
                 }
-                new ACodigoRepetido(strValor, AValidatorObjects._nIgnorarCodigoRepetido);
             }
             Task.Run(() => terminal.DoTaskByTerminal(new ANuxEvent(strValor, terminal._term._strEndereco, nTipo, false)));
         }

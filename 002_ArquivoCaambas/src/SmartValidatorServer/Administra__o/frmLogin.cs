@@ -31,6 +31,7 @@ namespace SmartValidatorServer
             catch (Exception ex)
             {
                 AValidatorObjects.WriteErrorLog("Login: " + ex.Message);
+                MessageBox.Show(ex.Message, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
 

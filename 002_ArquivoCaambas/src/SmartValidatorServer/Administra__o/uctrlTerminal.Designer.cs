@@ -16,6 +16,10 @@ namespace SmartValidatorServer
             {
                 components.Dispose();
             }
+            if (disposing && _temporizador != null)
+            {
+                _temporizador.Dispose();
+            }
             base.Dispose(disposing);
         }
 

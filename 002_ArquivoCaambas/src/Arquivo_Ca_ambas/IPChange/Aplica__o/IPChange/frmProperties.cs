@@ -43,6 +43,8 @@ namespace IPChange
             edtPassTimeout.Value = T1000Properties.PassTimeout;
             edtAlarmTimeout.Value = T1000Properties.AlarmTimeout;
             edtBlockTime.Value = T1000Properties.BlockTime;
+            edtWelcomeText1.Text = T1000Properties.LCDLine1;
+            edtWelcomeText2.Text = T1000Properties.LCDLine2;
 
             btnOpenLeft.Enabled = (T1000Properties.LeftPassMode == PassMode.Controlled);
             edtLeftNumberPasses.Enabled = (T1000Properties.LeftPassMode == PassMode.Controlled);
