@@ -3,6 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Windows.Forms;
 using NuxIOAPI;
 using SmartTicketLibrary;
@@ -43,8 +45,13 @@ public class TrabalhosTests
         uctrlTerminal porta = _ambiente.Terminal("A NuxIO");
         string strCodigo = NovoBilhete();
         int nEventos = porta._term._eventos.Count, nEntradas = ADataBaseTicket._nBilhetesValidosEntrada, nPainel = porta._term._nEntradas;
+        string strValor = null;
+        NuxIO.ValueEnteredEventHandler guardar = (s, e) => strValor = e.Value;
+        AValidatorObjects._NuxIO.ValueEnteredEvent += guardar;
         Dispositivos("code 127.0.0.2 " + strCodigo);
         ATerminalEvent evento = UltimoEvento(porta, nEventos);
+        AValidatorObjects._NuxIO.ValueEnteredEvent -= guardar;
+        Assert.Equal(strCodigo, strValor);
         Assert.Equal("Bilhete Válido : Entrada", evento._strMensagem);
         Assert.True(evento._bValido);
         Assert.Equal("E:" + (nPainel + 1), Campo<ToolStripStatusLabel>(porta, "tsEntradas").Text);
@@ -366,7 +373,16 @@ INSERT INTO PontosVendaMovimentos (PontoVenda, IDCaixa, Utilizador, Data, Hora, 
         Assert.False(bEstado);
         Assert.Equal(1, nux.CheckInput(1, ref bEstado, "127.0.0.3"));
         Assert.Equal(0, nux.CheckRelay(1, ref bEstado, "127.0.0.9"));
+        Assert.Equal(0, new NuxIO().SetRelay(1, true, "127.0.0.3"));
+        Assert.Equal(0, new NuxIO().SetOutput(1, true, "127.0.0.3"));
         DateTime dtAntes = DateTime.Now;
+        // A datagram of one status letter from the board is kept; the next commands still go through
+        using (UdpClient placa = new UdpClient(new IPEndPoint(IPAddress.Parse("127.0.0.3"), 0)))
+            placa.Send(new[] { (byte)'A' }, 1, new IPEndPoint(IPAddress.Loopback, nux.PortNo));
+        Esperar(() => (DateTime)nux._hEstados["127.0.0.3"] >= dtAntes);
+        Assert.Equal(1, nux.SetRelay(1, false, "127.0.0.3"));
+        Assert.Equal(1, nux.SetOutput(1, false, "127.0.0.3"));
+        dtAntes = DateTime.Now;
         nux.Activate("127.0.0.3");
         Esperar(() => (DateTime)nux._hEstados["127.0.0.3"] >= dtAntes);
     }

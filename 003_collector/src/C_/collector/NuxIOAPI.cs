@@ -115,6 +115,8 @@ namespace NuxIOAPI
             }
             catch (Exception exception)
             {
+                if (m_clientSocket != null)
+                    m_clientSocket.Close();
                 m_clientSocket = null;
                 Trace.WriteLine(exception.Message);
                 LastError = exception.Message;
@@ -187,9 +189,9 @@ namespace NuxIOAPI
 
                 Decoder decoder = Encoding.UTF8.GetDecoder();
 
-                decoder.GetChars(state.dataBuffer, 0, Size, chars, 0);
+                int nChars = decoder.GetChars(state.dataBuffer, 0, Size, chars, 0);
 
-                String szMsg = new String(chars);
+                String szMsg = new String(chars, 0, nChars);
 
                 if (Size >= 9 && szMsg.Substring(0, 8) == "*Nux*IO*")
                 {
@@ -357,7 +359,7 @@ namespace NuxIOAPI
 
 
 
-            return 1;
+            return 0;
         }
 
         public int SetOutput(int nOutput, bool nSet, String strDestinationAddress)
@@ -406,7 +408,7 @@ namespace NuxIOAPI
             }
             
 
-            return 1;
+            return 0;
         }
 
         public int CheckOK(IPAddress ip, byte[] nValidar)
@@ -691,8 +693,8 @@ namespace NuxIOAPI
                 if ((((NuxMessage)message).ipFrom.Equals(ip)))
                 {
 
-                    bool bCompare = true;
-                    for (int j = 0; j < bytes.Length; j++)
+                    bool bCompare = ((NuxMessage)message).messageBuffer.Length >= bytes.Length;
+                    for (int j = 0; bCompare && j < bytes.Length; j++)
                     {
                         if (bytes[j] != ((NuxMessage)message).messageBuffer[j])
                         {

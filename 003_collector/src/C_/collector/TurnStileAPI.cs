@@ -72,6 +72,8 @@ namespace TurnStileAPI
                         break;
                     }
                 }
+                if (!m_clientSocket.IsBound)
+                    throw new SocketException((int)SocketError.AddressNotAvailable);
                 Thread thread = new Thread(Receber);
                 thread.IsBackground = true;
                 thread.Start(m_clientSocket);
@@ -79,6 +81,8 @@ namespace TurnStileAPI
             }
             catch (Exception exception)
             {
+                if (m_clientSocket != null)
+                    m_clientSocket.Close();
                 m_clientSocket = null;
                 LastError = exception.Message;
                 return 0;
@@ -145,7 +149,7 @@ namespace TurnStileAPI
                     return null;
                 DateTime dtLimite = DateTime.Now.AddMilliseconds(nTempoResposta);
                 while (!_hRespostas.Contains(strDestinationAddress) && DateTime.Now < dtLimite)
-                    Monitor.Wait(_hRespostas, dtLimite - DateTime.Now);
+                    Monitor.Wait(_hRespostas, Math.Max(0, (int)(dtLimite - DateTime.Now).TotalMilliseconds));
                 if (!_hRespostas.Contains(strDestinationAddress))
                     return null;
                 return _hPropriedades[strDestinationAddress];
