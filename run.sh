@@ -62,7 +62,7 @@ XML
 DATA=(--data stubs/SqlServer/demo.sql)
 [ "$MODE" = test ] && DATA=()
 dotnet "$RUN/sqlserver/SqlServer.dll" --port $SQLPORT --pg "Host=127.0.0.1;Port=$PGPORT;Username=postgres;Database=smartticket" \
-  --schema 001_AntiTicket/src/SmartTicketLibrary/SmartTicket.sql "${DATA[@]}" > "$RUN/sqlserver.log" 2>&1 &
+  --schema src/SmartTicketLibrary/SmartTicket.sql "${DATA[@]}" > "$RUN/sqlserver.log" 2>&1 &
 PIDS+=($!)
 for i in $(seq 50); do grep -q listening "$RUN/sqlserver.log" && break; sleep 0.2; done
 
@@ -79,7 +79,7 @@ if [ "$MODE" = test ]; then
     | { read -r TOTAL ERRORS FAILED; echo "$((TOTAL - ERRORS - FAILED)) passed, $((ERRORS + FAILED)) failed"; }
   exit $STATUS
 else
-  "${XVFB[@]}" mono 002_ArquivoCaambas/src/SmartValidatorServer/bin/Release/net48/SmartValidatorServer.exe > "$RUN/program.log" 2>&1 &
+  "${XVFB[@]}" mono src/SmartValidatorServer/bin/Release/net48/SmartValidatorServer.exe > "$RUN/program.log" 2>&1 &
   PIDS+=($!)
   echo "SmartValidatorServer started; devices stand-in commands (Ctrl-D ends):"
   "${DEVICES[@]}"
