@@ -26,7 +26,7 @@ namespace NuxIOAPI
 
         public int PortNo = 0;
 
-        private ValueEnteredEventHandler d;
+        private ValueEnteredEventHandler m_valueEnteredEvent;
 
         public static NuxIO _NuxIO;
 
@@ -37,9 +37,9 @@ namespace NuxIOAPI
         public event ValueEnteredEventHandler ValueEnteredEvent
         {
             [MethodImpl(MethodImplOptions.Synchronized)]
-            add { d = (ValueEnteredEventHandler)Delegate.Combine(d, value); }
+            add { m_valueEnteredEvent = (ValueEnteredEventHandler)Delegate.Combine(m_valueEnteredEvent, value); }
             [MethodImpl(MethodImplOptions.Synchronized)]
-            remove { d = (ValueEnteredEventHandler)Delegate.Remove(d, value); }
+            remove { m_valueEnteredEvent = (ValueEnteredEventHandler)Delegate.Remove(m_valueEnteredEvent, value); }
         }
 
         public class ValueEnteredEventArgs : EventArgs
@@ -226,7 +226,7 @@ namespace NuxIOAPI
                         args.Type = 6;
                     }
 
-                    this.d(this, args);
+                    this.m_valueEnteredEvent(this, args);
 
                 }
 

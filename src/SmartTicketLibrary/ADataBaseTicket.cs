@@ -293,16 +293,16 @@ FROM         dbo.TiposTitulo INNER JOIN
             {
                 if (AValidatorObjects._bProcessarCodigo)
                     return;
-                string valueOf = dataRow["Cartao"].ToString();
-                valueOf = valueOf.Replace(" ", "");
+                string strCartao = dataRow["Cartao"].ToString();
+                strCartao = strCartao.Replace(" ", "");
 
-                if (_hFuncionarios.ContainsKey(valueOf))
+                if (_hFuncionarios.ContainsKey(strCartao))
                 {
-                    _hFuncionarios[valueOf] = dataRow;
+                    _hFuncionarios[strCartao] = dataRow;
                 }
                 else
                 {
-                    _hFuncionarios.Add(valueOf, dataRow);
+                    _hFuncionarios.Add(strCartao, dataRow);
                 }
 
                 if (_hFuncionarios.ContainsKey(dataRow["CartaoAlternativo"].ToString()))
@@ -332,16 +332,16 @@ FROM         dbo.TiposTitulo INNER JOIN
                 if (AValidatorObjects._bProcessarCodigo)
                     return;
 
-                string valueOf = dataRow["Cartao"].ToString();
-                valueOf = valueOf.Replace(" ", "");
+                string strCartao = dataRow["Cartao"].ToString();
+                strCartao = strCartao.Replace(" ", "");
 
-                if (_hSocios.ContainsKey(valueOf))
+                if (_hSocios.ContainsKey(strCartao))
                 {
-                    _hSocios[valueOf] = dataRow;
+                    _hSocios[strCartao] = dataRow;
                 }
                 else
                 {
-                    _hSocios.Add(valueOf, dataRow);
+                    _hSocios.Add(strCartao, dataRow);
                 }
                 if (_hSocios.ContainsKey(dataRow["CartaoAlternativo"].ToString()))
                 {
@@ -679,25 +679,25 @@ FROM            dbo.TiposTituloDiasSemana INNER JOIN dbo.TiposTitulo ON dbo.Tipo
 
             if (nRelayReturn == 0)
             {
-                int x = obAProcessarTicket.bSentidoSaida ? 2 : 1;
+                int nRele = obAProcessarTicket.bSentidoSaida ? 2 : 1;
 
                 if (obATerminal._bInverterSentidosAbertura)
                 {
-                    x = obAProcessarTicket.bSentidoSaida ? 1 : 2;
+                    nRele = obAProcessarTicket.bSentidoSaida ? 1 : 2;
                 }
 
                 switch (obATerminal._enModelo)
                 {
                     case TiposTerminais.SIOII:
 
-                        ATermSIOII siocli = new ATermSIOII(obATerminal._strNome, obATerminal._strEndereco, "TCP60000", obATerminal._strNumeroSerie);
+                        ATermSIOII obTermSIOII = new ATermSIOII(obATerminal._strNome, obATerminal._strEndereco, "TCP60000", obATerminal._strNumeroSerie);
 
-                        if (siocli.CheckRelay(obATerminal._nLeitorAberturaPorta))
+                        if (obTermSIOII.CheckRelay(obATerminal._nLeitorAberturaPorta))
                         {
                             return 0;
                         }
 
-                        siocli.SetRelay(obATerminal._nReleAberturaPorta, ATermSIOII.ControlMode.Open);
+                        obTermSIOII.SetRelay(obATerminal._nReleAberturaPorta, ATermSIOII.ControlMode.Open);
 
                         return 1;
 
@@ -706,7 +706,7 @@ FROM            dbo.TiposTituloDiasSemana INNER JOIN dbo.TiposTitulo ON dbo.Tipo
                     case TiposTerminais.NuxVirtual:
                         if (!obAProcessarTicket.bAtivar2Reles)
                         {
-                            nRelayReturn = AValidatorObjects._NuxIO.SetRelay(x, true, obATerminal._strEndereco);
+                            nRelayReturn = AValidatorObjects._NuxIO.SetRelay(nRele, true, obATerminal._strEndereco);
                         }
                         else
                         {
@@ -723,18 +723,18 @@ FROM            dbo.TiposTituloDiasSemana INNER JOIN dbo.TiposTitulo ON dbo.Tipo
                         if (!obATerminal._bRegistarPassagem)
                         {
                             string strLCD = obAProcessarTicket.strMensagem.PadRight(32, ' ').Substring(0, 32);
-                            string strPasagem = string.Empty;
+                            string strPassagem = string.Empty;
                             switch (obATerminal._strLeitor)
                             {
                                 case "S1":
-                                    strPasagem = obATerminal._strLeitor1TipoPassagem;
+                                    strPassagem = obATerminal._strLeitor1TipoPassagem;
                                     break;
                                 case "S2":
-                                    strPasagem = obATerminal._strLeitor2TipoPassagem;
+                                    strPassagem = obATerminal._strLeitor2TipoPassagem;
                                     break;
                             }
 
-                            switch (strPasagem)
+                            switch (strPassagem)
                             {
                                 case "LeftPassage":
                                     AValidatorObjects._T1000.LeftPassage(obATerminal._strEndereco, 1, strLCD);
@@ -777,9 +777,9 @@ FROM            dbo.TiposTituloDiasSemana INNER JOIN dbo.TiposTitulo ON dbo.Tipo
 
                     Task.Delay(1000 * (obATerminal._nTempoAtivacaoManual ?? obATerminal._nTempoAbertura)).ContinueWith(_ =>
                        {
-                           ATermSIOII siocli = new ATermSIOII(obATerminal._strNome, obATerminal._strEndereco, "TCP60000", obATerminal._strNumeroSerie);
+                           ATermSIOII obTermSIOII = new ATermSIOII(obATerminal._strNome, obATerminal._strEndereco, "TCP60000", obATerminal._strNumeroSerie);
                            
-                           siocli.SetRelay(obATerminal._nReleAberturaPorta, ATermSIOII.ControlMode.Online);
+                           obTermSIOII.SetRelay(obATerminal._nReleAberturaPorta, ATermSIOII.ControlMode.Online);
 
 
                        });
@@ -1119,9 +1119,9 @@ AND (dbo.HorariosLinhas.HoraInicio <= '" + DateTime.Now.ToLongTimeString() + "')
                         }								
 
                         SqlCommand myCommand2 = new SqlCommand("SELECT Fotografia FROM Funcionarios WHERE IDFuncionario=" + obAProcessarTicket.nIDFuncionario, myConn);
-                        object obtRetorno2 = myCommand2.ExecuteScalar();
-                        if (!obtRetorno2.Equals(DBNull.Value))
-                            obAProcessarTicket.obFoto = new MemoryStream((byte[])obtRetorno2);
+                        object obFotografia = myCommand2.ExecuteScalar();
+                        if (!obFotografia.Equals(DBNull.Value))
+                            obAProcessarTicket.obFoto = new MemoryStream((byte[])obFotografia);
 
                         IN_OUT_Funcionario(myConn, obATerminal, obAProcessarTicket);
 
@@ -1155,9 +1155,9 @@ AND (dbo.HorariosLinhas.HoraInicio <= '" + DateTime.Now.ToLongTimeString() + "')
                         obAProcessarTicket.nIDEntidade = Convert.ToInt32(drAcesso["IDEntidade"]);
 
                         SqlCommand myCommand2 = new SqlCommand("SELECT Fotografia FROM Clientes WHERE IDCliente=" + obAProcessarTicket.nIDCliente, myConn);
-                        object obtRetorno2 = myCommand2.ExecuteScalar();
-                        if (!obtRetorno2.Equals(DBNull.Value))
-                            obAProcessarTicket.obFoto = new MemoryStream((byte[])obtRetorno2);
+                        object obFotografia = myCommand2.ExecuteScalar();
+                        if (!obFotografia.Equals(DBNull.Value))
+                            obAProcessarTicket.obFoto = new MemoryStream((byte[])obFotografia);
 
                         IN_OUT_Cliente(myConn, obATerminal, obAProcessarTicket);
 
@@ -1537,8 +1537,8 @@ WHERE (dbo.Horarios.IDHorario = " + obIDHorario + ") AND (dbo.HorariosLinhas.Dia
                         myCommand.Parameters.AddWithValue("@IDEntidade", obAProcessarTicket.nIDEntidade);
                         myCommand.ExecuteNonQuery();
 
-                        SqlCommand command001 = new SqlCommand("UPDATE Clientes SET NumeroEntradas=ISNULL(NumeroEntradas,0)-1 WHERE IDCliente=" + obAProcessarTicket.nIDCliente, myConn);
-                        command001.ExecuteNonQuery();
+                        SqlCommand myCommandCliente = new SqlCommand("UPDATE Clientes SET NumeroEntradas=ISNULL(NumeroEntradas,0)-1 WHERE IDCliente=" + obAProcessarTicket.nIDCliente, myConn);
+                        myCommandCliente.ExecuteNonQuery();
                     }
                     obAProcessarTicket.bValido = true;
                 }
@@ -1599,10 +1599,10 @@ WHERE (dbo.Horarios.IDHorario = " + obIDHorario + ") AND (dbo.HorariosLinhas.Dia
                                 dtSaldo = new DateTime(1900, 1, 1, 0, 0, 0);
                             }
 
-                            SqlCommand command001 = new SqlCommand("UPDATE Clientes SET Saldo=@Saldo WHERE IDCliente=@IDCliente", myConn);
-                            command001.Parameters.AddWithValue("@Saldo", dtSaldo);
-                            command001.Parameters.AddWithValue("@IDCliente", obAProcessarTicket.nIDCliente);
-                            command001.ExecuteNonQuery();
+                            SqlCommand myCommandCliente = new SqlCommand("UPDATE Clientes SET Saldo=@Saldo WHERE IDCliente=@IDCliente", myConn);
+                            myCommandCliente.Parameters.AddWithValue("@Saldo", dtSaldo);
+                            myCommandCliente.Parameters.AddWithValue("@IDCliente", obAProcessarTicket.nIDCliente);
+                            myCommandCliente.ExecuteNonQuery();
                         }
 
                     }
@@ -2043,28 +2043,25 @@ AND (dbo.Titulos.Code =  replace(replace(replace(convert(varchar, Data+Hora,120)
 
         private static void AtivarModoCiclico_IN(SqlConnection myConn,ATerminal obATerminal, AProcessarTicket obAProcessarTicket, int nEntradasDisp)
         {
-            ATerminal ter = obATerminal;
-            AProcessarTicket ticket = obAProcessarTicket;
-
             Task.Run(async () => {
                 using SqlConnection myConnCiclo = new SqlConnection(AValidatorObjects.strConnectionString);
                 myConnCiclo.Open();
 
                 for (int i = 0; i < nEntradasDisp; i++)
                 {
-                    await Task.Delay(1000 * ter._nTempoAbertura);
-                    Open(ter, ticket);
+                    await Task.Delay(1000 * obATerminal._nTempoAbertura);
+                    Open(obATerminal, obAProcessarTicket);
 
                     SqlCommand myCommand = new SqlCommand("INSERT INTO TerminaisEntradasTitulos(IDTitulo,DataEntrada,HoraEntrada,IDTerminal,IDTarifaLinha,IDEntidade) VALUES(@IDTitulo,@Data,@HoraEntrada,@IDTerminal,@IDTarifaLinha,@IDEntidade)", myConnCiclo);
-                    myCommand.Parameters.AddWithValue("@IDTitulo", ticket.rowTicket["IDTitulo"]);
-                    myCommand.Parameters.AddWithValue("@Data", ticket.dtMarcacao.Date);
-                    myCommand.Parameters.AddWithValue("@HoraEntrada", new DateTime(1900, 1, 1, ticket.dtMarcacao.Hour, ticket.dtMarcacao.Minute, 0));
-                    myCommand.Parameters.AddWithValue("@IDTerminal", ter._nIDTerminal);
-                    myCommand.Parameters.AddWithValue("@IDTarifaLinha", ticket.rowTicket["IDTarifaLinha"]);
-                    myCommand.Parameters.AddWithValue("@IDEntidade", ticket.rowTicket["IDEntidade"]);
+                    myCommand.Parameters.AddWithValue("@IDTitulo", obAProcessarTicket.rowTicket["IDTitulo"]);
+                    myCommand.Parameters.AddWithValue("@Data", obAProcessarTicket.dtMarcacao.Date);
+                    myCommand.Parameters.AddWithValue("@HoraEntrada", new DateTime(1900, 1, 1, obAProcessarTicket.dtMarcacao.Hour, obAProcessarTicket.dtMarcacao.Minute, 0));
+                    myCommand.Parameters.AddWithValue("@IDTerminal", obATerminal._nIDTerminal);
+                    myCommand.Parameters.AddWithValue("@IDTarifaLinha", obAProcessarTicket.rowTicket["IDTarifaLinha"]);
+                    myCommand.Parameters.AddWithValue("@IDEntidade", obAProcessarTicket.rowTicket["IDEntidade"]);
                     myCommand.ExecuteNonQuery();
 
-                    Close(ter);
+                    Close(obATerminal);
                 }
             });
 
@@ -2072,9 +2069,6 @@ AND (dbo.Titulos.Code =  replace(replace(replace(convert(varchar, Data+Hora,120)
 
         private static void AtivarModoCiclico_OUT(SqlConnection myConn, ATerminal obATerminal, AProcessarTicket obAProcessarTicket, int nSaidasDisp, DataTable dtUltimaMarcacao, int nIDEntrada, DateTime dtMarcacaoSaida, TimeSpan tsDuracao)
         {
-            ATerminal ter = obATerminal;
-            AProcessarTicket ticket = obAProcessarTicket;
-
             foreach (DataRow dr in dtUltimaMarcacao.Select("IDEntrada<>"+nIDEntrada + " AND HoraSaida IS NULL"))
             {
                 SqlCommand myCommand1 = new SqlCommand("UPDATE TerminaisEntradasTitulos SET DataSaida=@DataSaida,HoraSaida=@HoraSaida,Duracao=@Duracao WHERE IDEntrada=@IDEntrada", myConn);
@@ -2089,9 +2083,9 @@ AND (dbo.Titulos.Code =  replace(replace(replace(convert(varchar, Data+Hora,120)
             {
                 for (int i = 0; i < nSaidasDisp; i++)
                 {
-                    await Task.Delay(1000 * ter._nTempoAbertura);
-                    Open(ter, ticket);
-                    Close(ter);
+                    await Task.Delay(1000 * obATerminal._nTempoAbertura);
+                    Open(obATerminal, obAProcessarTicket);
+                    Close(obATerminal);
                 }
             });
 
@@ -2269,9 +2263,9 @@ AND (dbo.Titulos.Code =  replace(replace(replace(convert(varchar, Data+Hora,120)
                         {
 
                             int nSaidas = dtUltimaMarcacao.Rows.Count - 1;
-                            int ID =Convert.ToInt32(dataRow["IDEntrada"]);
+                            int nIDEntrada =Convert.ToInt32(dataRow["IDEntrada"]);
 
-                            AtivarModoCiclico_OUT(myConn,obATerminal, obAProcessarTicket, nSaidas, dtUltimaMarcacao,ID, dtHoraMarcacaoSaida, tsDuracao);
+                            AtivarModoCiclico_OUT(myConn,obATerminal, obAProcessarTicket, nSaidas, dtUltimaMarcacao,nIDEntrada, dtHoraMarcacaoSaida, tsDuracao);
 
                         }
 

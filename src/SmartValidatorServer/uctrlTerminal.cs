@@ -88,7 +88,7 @@ namespace SmartValidatorServer {
 
             _term._eventos.Add(new ATerminalEvent(obResultado));
 
-            // timer, expirado põe o nlbMensagem vazio e remove o picMensagem
+            // timer, expirado põe o lblMensagem vazio e remove o picImagem
             if (_temporizador != null) {
                 _temporizador.Dispose();
             }
@@ -271,8 +271,8 @@ namespace SmartValidatorServer {
                 int nIDUtilizador = frmLogin._nIDUtilizador;
 
                 // sem parametros de abertura
-                ATermSIOII atSiio = new ATermSIOII(_term._strNome, _term._strEndereco, "TCP60000", _term._strNumeroSerie);
-                atSiio.SetRelay(_term._nLeitorAberturaPorta,ATermSIOII.ControlMode.Open);
+                ATermSIOII obTermSIOII = new ATermSIOII(_term._strNome, _term._strEndereco, "TCP60000", _term._strNumeroSerie);
+                obTermSIOII.SetRelay(_term._nLeitorAberturaPorta,ATermSIOII.ControlMode.Open);
                 ADataBaseTicket.SetUtilizadorMarcacao(nIDUtilizador, "", 1);
             }
         }
@@ -282,8 +282,8 @@ namespace SmartValidatorServer {
                 MessageBox.Show("Terminal Offline");
                 return;
             }
-            ATermSIOII atSiio = new ATermSIOII(_term._strNome, _term._strEndereco, "TCP60000", _term._strNumeroSerie);
-            atSiio.SetRelay(_term._nLeitorAberturaPorta,ATermSIOII.ControlMode.Closed);
+            ATermSIOII obTermSIOII = new ATermSIOII(_term._strNome, _term._strEndereco, "TCP60000", _term._strNumeroSerie);
+            obTermSIOII.SetRelay(_term._nLeitorAberturaPorta,ATermSIOII.ControlMode.Closed);
         }
     }
 }
