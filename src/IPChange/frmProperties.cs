@@ -92,8 +92,8 @@ namespace IPChange
 
         private void btnSetProperties_Click(object sender, EventArgs e)
         {
-            T1000Properties.LeftPassMode = (PassMode)Enum.Parse(typeof(PassMode), Enum.GetName(typeof(PassMode), Convert.ToInt32(cmbLeftPassMode.SelectedIndex + 1)));
-            T1000Properties.RightPassMode = (PassMode)Enum.Parse(typeof(PassMode), Enum.GetName(typeof(PassMode), Convert.ToInt32(cmbRightPassMode.SelectedIndex + 1)));
+            T1000Properties.LeftPassMode = (PassMode)Enum.Parse(typeof(PassMode), Enum.GetName(typeof(PassMode), cmbLeftPassMode.SelectedIndex + 1));
+            T1000Properties.RightPassMode = (PassMode)Enum.Parse(typeof(PassMode), Enum.GetName(typeof(PassMode), cmbRightPassMode.SelectedIndex + 1));
             T1000Properties.LeftCounterActive = chkLeftCounterActive.Checked;
             T1000Properties.RightCounterActive = chkRightCounterActive.Checked;
             T1000Properties.LeftPassMessageActive = chkLeftPassMessageActive.Checked;

@@ -137,7 +137,7 @@ namespace NuxIOAPI
 
                 IPEndPoint remoteEndPoint = new IPEndPoint(IPAddress.Any, 0);
 
-                EndPoint tempRemoteEP = (EndPoint)remoteEndPoint;
+                EndPoint tempRemoteEP = remoteEndPoint;
 
                 SocketPacket state = new SocketPacket();
                 state.thisSocket = m_clientSocket;
@@ -177,7 +177,7 @@ namespace NuxIOAPI
         {
             IPEndPoint remoteEndPoint = new IPEndPoint(IPAddress.Any, 0);
 
-            EndPoint epFrom = (EndPoint)remoteEndPoint;
+            EndPoint epFrom = remoteEndPoint;
 
             SocketPacket state = (SocketPacket)asyn.AsyncState;
 

@@ -570,18 +570,18 @@ FROM            dbo.TiposTituloDiasSemana INNER JOIN dbo.TiposTitulo ON dbo.Tipo
                 }
 
                 string strTipoCodigo = "Bilhetes";
-                if ((decimal)(obAProcessarTicket.strCodigo.Length) == AValidatorObjects._nBarcodeAcessos)
+                if (obAProcessarTicket.strCodigo.Length == AValidatorObjects._nBarcodeAcessos)
                 {
                     strTipoCodigo = "Acessos";
                 }
-                else if ((decimal)(obAProcessarTicket.strCodigo.Length) == AValidatorObjects._nBarcodeImportados)
+                else if (obAProcessarTicket.strCodigo.Length == AValidatorObjects._nBarcodeImportados)
                 {
                     if (AValidatorObjects._bBilhetesBlueTicket)
                     {
                         strTipoCodigo = "BlueTicket";
                     }
                 }
-                else if ((decimal)(obAProcessarTicket.strCodigo.Length) == AValidatorObjects._nBarcodeImportados - 1)
+                else if (obAProcessarTicket.strCodigo.Length == AValidatorObjects._nBarcodeImportados - 1)
                 {
                     if (AValidatorObjects._bBilhetesBlueTicket)
                     {
@@ -591,7 +591,7 @@ FROM            dbo.TiposTituloDiasSemana INNER JOIN dbo.TiposTitulo ON dbo.Tipo
                 }
                 else
                 {
-                    while ((decimal)(obAProcessarTicket.strCodigo.Length) < AValidatorObjects._nBarcodeBilhetes)
+                    while (obAProcessarTicket.strCodigo.Length < AValidatorObjects._nBarcodeBilhetes)
                     {
                         obAProcessarTicket.strCodigo = "0" + obAProcessarTicket.strCodigo;
                     }

@@ -108,7 +108,7 @@ namespace SmartTicketLibrary
             // Since at this point we don't know what the size of decrypted data
             // will be, allocate the buffer long enough to hold ciphertext;
             // plaintext is never longer than ciphertext.
-            byte[] plainTextBytes = new byte[(int)cipherTextBytes.Length];
+            byte[] plainTextBytes = new byte[cipherTextBytes.Length];
 
             // Start decrypting.
             int decryptedByteCount = cryptoStream.Read(plainTextBytes, 0, plainTextBytes.Length);

@@ -301,8 +301,7 @@ namespace SmartTicketLibrary
                 {
                     return;
                 }
-                int choice = record.ReasonNo;
-                switch (choice)
+                switch (record.ReasonNo)
                 {
                     case 6:
                         ReceivedValueEventArgs args = new ReceivedValueEventArgs();

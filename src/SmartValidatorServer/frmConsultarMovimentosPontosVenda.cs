@@ -114,7 +114,7 @@ namespace SmartValidatorServer
 
 				if (row["Movimento"].ToString().Contains("Bilhetes a emitir"))
 				{
-					totalBilhetes += Convert.ToInt32(qtd);
+					totalBilhetes += qtd;
 				}
 			}
 			foreach (decimal key in totais.Keys)
