@@ -2604,15 +2604,15 @@ AND (dbo.Titulos.Code =  replace(replace(replace(convert(varchar, Data+Hora,120)
                     myCommand1.ExecuteNonQuery();
 
                     DataTable dtTarifa = new DataTable();
-                    SqlDataAdapter adapter11 = new SqlDataAdapter(@"SELECT  TOP (1) '' AS IDTitulo, NULL AS Eliminado, NULL AS Saldo,  dbo.TarifasLinhas.IDTarifaLinha, ISNULL(dbo.Tarifas.HoraInicio - dbo.Tarifas.HoraInicioAbertura, '1900-1-1') AS HoraInicio, dbo.Tarifas.HoraFim, dbo.Tarifas.ValidadeIni, dbo.Tarifas.ValidadeFim, 
+                    SqlDataAdapter adapterTarifa = new SqlDataAdapter(@"SELECT  TOP (1) '' AS IDTitulo, NULL AS Eliminado, NULL AS Saldo,  dbo.TarifasLinhas.IDTarifaLinha, ISNULL(dbo.Tarifas.HoraInicio - dbo.Tarifas.HoraInicioAbertura, '1900-1-1') AS HoraInicio, dbo.Tarifas.HoraFim, dbo.Tarifas.ValidadeIni, dbo.Tarifas.ValidadeFim, 
                          dbo.Tarifas.ValidarEntradas, dbo.Tarifas.ValidarSaidas, dbo.Tarifas.EntradasIlimitadas, dbo.TiposTitulo.NumeroEntradas, dbo.TiposTitulo.EntradaDia, dbo.TiposTitulo.Entrada1Dia, 
                          dbo.TiposTitulo.ExpirarEntradas, dbo.TiposTitulo.Ativar2Reles, dbo.Tarifas.IDPerfilAcesso, dbo.TiposTitulo.ValidadeDias, dbo.Tarifas.IDEntidade
                          , dbo.TiposTitulo.ValidarTerminaisCancela, dbo.TiposTitulo.ValidarDatas, dbo.TiposTitulo.ValidarHoras, dbo.TiposTitulo.ValidarDataInicio, dbo.TiposTitulo.ValidarDataFim, dbo.TiposTitulo.ValidarHoraInicio, dbo.TiposTitulo.ValidarHoraFim, dbo.TiposTitulo.ValidarEmissao, NULL AS TipoTarifa, GETDATE() AS Data
 FROM            dbo.TiposTitulo INNER JOIN
                          dbo.TarifasLinhas ON dbo.TiposTitulo.IDTipoTitulo = dbo.TarifasLinhas.IDTipoTitulo INNER JOIN
                          dbo.Tarifas ON dbo.TarifasLinhas.IDTarifa = dbo.Tarifas.IDTarifa WHERE (dbo.Tarifas.Activa = 1) AND (dbo.Tarifas.CodigoExportacao = @CodigoExportacao) AND dbo.TiposTitulo.CodigoExportacao='B'", myConn);
-                    adapter11.SelectCommand.Parameters.AddWithValue("@CodigoExportacao", obTicketStatus.IDEvento);
-                    adapter11.Fill(dtTarifa);
+                    adapterTarifa.SelectCommand.Parameters.AddWithValue("@CodigoExportacao", obTicketStatus.IDEvento);
+                    adapterTarifa.Fill(dtTarifa);
                     if (dtTarifa.Rows.Count > 0)
                     {
                         dtTarifa.Rows[0]["Saldo"] = 1;
@@ -2631,15 +2631,15 @@ FROM            dbo.TiposTitulo INNER JOIN
             {
 
                 DataTable dtTarifa = new DataTable();
-                SqlDataAdapter adapter11 = new SqlDataAdapter(@"SELECT  TOP (1) '' AS IDTitulo, NULL AS Eliminado,  NULL AS Saldo, dbo.TarifasLinhas.IDTarifaLinha, ISNULL(dbo.Tarifas.HoraInicio - dbo.Tarifas.HoraInicioAbertura, '1900-1-1') AS HoraInicio, dbo.Tarifas.HoraFim, dbo.Tarifas.ValidadeIni, dbo.Tarifas.ValidadeFim, 
+                SqlDataAdapter adapterTarifa = new SqlDataAdapter(@"SELECT  TOP (1) '' AS IDTitulo, NULL AS Eliminado,  NULL AS Saldo, dbo.TarifasLinhas.IDTarifaLinha, ISNULL(dbo.Tarifas.HoraInicio - dbo.Tarifas.HoraInicioAbertura, '1900-1-1') AS HoraInicio, dbo.Tarifas.HoraFim, dbo.Tarifas.ValidadeIni, dbo.Tarifas.ValidadeFim, 
                          dbo.Tarifas.ValidarEntradas, dbo.Tarifas.ValidarSaidas, dbo.Tarifas.EntradasIlimitadas, dbo.TiposTitulo.NumeroEntradas, dbo.TiposTitulo.EntradaDia, dbo.TiposTitulo.Entrada1Dia, 
                          dbo.TiposTitulo.ExpirarEntradas, dbo.TiposTitulo.Ativar2Reles, dbo.Tarifas.IDPerfilAcesso, dbo.TiposTitulo.ValidadeDias, dbo.Tarifas.IDEntidade
                          , dbo.TiposTitulo.ValidarTerminaisCancela, dbo.TiposTitulo.ValidarDatas, dbo.TiposTitulo.ValidarHoras, dbo.TiposTitulo.ValidarDataInicio, dbo.TiposTitulo.ValidarDataFim, dbo.TiposTitulo.ValidarHoraInicio, dbo.TiposTitulo.ValidarHoraFim, dbo.TiposTitulo.ValidarEmissao, NULL AS TipoTarifa, GETDATE() AS Data
 FROM            dbo.TiposTitulo INNER JOIN
                          dbo.TarifasLinhas ON dbo.TiposTitulo.IDTipoTitulo = dbo.TarifasLinhas.IDTipoTitulo INNER JOIN
                          dbo.Tarifas ON dbo.TarifasLinhas.IDTarifa = dbo.Tarifas.IDTarifa WHERE (dbo.Tarifas.Activa = 1) AND (dbo.Tarifas.Tipo = 'S') AND (dbo.Tarifas.CodigoExportacao = @CodigoExportacao) AND dbo.TiposTitulo.CodigoExportacao='B'", myConn);
-                adapter11.SelectCommand.Parameters.AddWithValue("@CodigoExportacao", obIDEvento);
-                adapter11.Fill(dtTarifa);
+                adapterTarifa.SelectCommand.Parameters.AddWithValue("@CodigoExportacao", obIDEvento);
+                adapterTarifa.Fill(dtTarifa);
                 if (dtTarifa.Rows.Count > 0)
                 {
                     dtTarifa.Rows[0]["Saldo"] = 1;
