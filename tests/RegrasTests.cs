@@ -8,7 +8,7 @@ using TurnStileAPI;
 using Xunit;
 using static Ambiente;
 
-/// <summary>The rules, branches and error paths that the jobs rest on.</summary>
+/// <summary>The rules, branches and error paths that the program's tasks rest on.</summary>
 [Collection("Programa")]
 public class RegrasTests
 {

@@ -13,7 +13,7 @@ using TurnStileAPI;
 using Xunit;
 using static Ambiente;
 
-/// <summary>One test a job (../shared/JOBS.md), through the program's own code as it joins it.</summary>
+/// <summary>One test for each task of the program, through the program's own code as it joins it.</summary>
 [Collection("Programa")]
 public class TrabalhosTests
 {
