@@ -2031,7 +2031,7 @@ AND (dbo.Titulos.Code =  replace(replace(replace(convert(varchar, Data+Hora,120)
                 {
                     int nEntradas = nEntradasDisponiveis - 1;
 
-                    AtivarModoCiclico_IN(myConn,obATerminal, obAProcessarTicket, nEntradas);
+                    AtivarModoCiclico_IN(obATerminal, obAProcessarTicket, nEntradas);
 
                 }
             }
@@ -2041,7 +2041,7 @@ AND (dbo.Titulos.Code =  replace(replace(replace(convert(varchar, Data+Hora,120)
             }
         }
 
-        private static void AtivarModoCiclico_IN(SqlConnection myConn,ATerminal obATerminal, AProcessarTicket obAProcessarTicket, int nEntradasDisp)
+        private static void AtivarModoCiclico_IN(ATerminal obATerminal, AProcessarTicket obAProcessarTicket, int nEntradasDisp)
         {
             Task.Run(async () => {
                 using SqlConnection myConnCiclo = new SqlConnection(AValidatorObjects.strConnectionString);
